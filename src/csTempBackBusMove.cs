@@ -1,0 +1,232 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Spawns background cars and buses on waypoints tagged CarPos and BusPos, and moves each vehicle's
+/// EndPos target from one waypoint to the next.
+/// </summary>
+public class csTempBackBusMove : MonoBehaviour
+{
+    private csGlobal gValue;
+    private int vehicleCount;
+    private ArrayList CarPosList = new ArrayList();
+    private ArrayList BusPosList = new ArrayList();
+    private bool VehiclesInited;
+    private ArrayList CarPosNumList = new ArrayList();
+    private ArrayList BusPosNumList = new ArrayList();
+    private ArrayList EnableCarSpwanPosNumList = new ArrayList();
+    private ArrayList EnableBusSpwanPosNumList = new ArrayList();
+    private ArrayList CarTypeNumList = new ArrayList();
+    private ArrayList BusTypeNumList = new ArrayList();
+    private ArrayList CarObjList = new ArrayList();
+    private ArrayList BusObjList = new ArrayList();
+    private GameObject MainBusGO;
+    private Transform tempFRect;
+    private float wheelRadius = 0.5f;
+    private Transform usedTempT;
+    private float movetimes;
+    private bool CalcEnded = true;
+    private float gMoveTimes;
+    private void Start()
+    {
+        this.gValue = base.GetComponent<csGlobal>();
+    }
+    public void InitVehicles()
+    {
+        this.gValue = base.GetComponent<csGlobal>();
+        this.vehicleCount = this.gValue.VehicleCount;
+        // The count read from csGlobal is replaced by a fixed 10.
+        this.vehicleCount = 10;
+        GameObject[] array = GameObject.FindGameObjectsWithTag("MainBus");
+        if (array.Length > 0)
+        {
+            this.MainBusGO = array[0];
+        }
+        UnityEngine.Object[] array2 = Resources.LoadAll("BackCars");
+        int num = array2.Length;
+        UnityEngine.Object[] array3 = Resources.LoadAll("BackBuses");
+        int num2 = array3.Length;
+        for (int i = 0; i < this.vehicleCount; i++)
+        {
+            int num3 = UnityEngine.Random.Range(0, num);
+            // Prefab names are one-based: Car1 up to CarN, where N is the number of loaded
+            // BackCars assets.
+            int num4 = (num3 + DateTime.Now.Second) % num + 1;
+            this.CarTypeNumList.Add(num4);
+            GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("BackCars/Car" + num4.ToString()), new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
+            this.CarObjList.Add(gameObject);
+            int num5 = UnityEngine.Random.Range(0, num2);
+            num4 = (num5 + DateTime.Now.Second) % num2 + 1;
+            this.BusTypeNumList.Add(num4);
+            GameObject gameObject2 = UnityEngine.Object.Instantiate(Resources.Load("BackBuses/Bus" + num4.ToString()), new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
+            this.BusObjList.Add(gameObject2);
+        }
+        GameObject[] array4 = GameObject.FindGameObjectsWithTag("CarPos");
+        // Sorts waypoints by their localScale.z, which holds the waypoint index; an index with no
+        // matching waypoint is skipped, shortening the list.
+        for (int j = 0; j < array4.Length; j++)
+        {
+            GameObject[] array5 = array4;
+            for (int i = 0; i < array5.Length; i++)
+            {
+                GameObject gameObject3 = array5[i];
+                if ((int)gameObject3.transform.localScale.z == j)
+                {
+                    this.CarPosList.Add(gameObject3);
+                    break;
+                }
+            }
+        }
+        GameObject[] array6 = GameObject.FindGameObjectsWithTag("BusPos");
+        for (int j = 0; j < array6.Length; j++)
+        {
+            GameObject[] array7 = array6;
+            for (int i = 0; i < array7.Length; i++)
+            {
+                GameObject gameObject4 = array7[i];
+                if ((int)gameObject4.transform.localScale.z == j)
+                {
+                    this.BusPosList.Add(gameObject4);
+                    break;
+                }
+            }
+        }
+        foreach (GameObject gameObject5 in this.CarPosList)
+        {
+            // Waypoints with euler x equal to 1 mark allowed spawn spots.
+            if (gameObject5.transform.localEulerAngles.x == 1f)
+            {
+                this.EnableCarSpwanPosNumList.Add((int)gameObject5.transform.localScale.z);
+            }
+        }
+        foreach (GameObject gameObject6 in this.BusPosList)
+        {
+            if (gameObject6.transform.localEulerAngles.x == 1f)
+            {
+                this.EnableBusSpwanPosNumList.Add((int)gameObject6.transform.localScale.z);
+            }
+        }
+        // Each pick is removed from the spawn list, so vehicles never share a spot; there must be
+        // at least vehicleCount spawn waypoints of each kind or the modulo and indexing fail.
+        for (int k = 0; k < this.vehicleCount; k++)
+        {
+            int num6 = (UnityEngine.Random.Range(0, this.EnableCarSpwanPosNumList.Count) + DateTime.Now.Second) % this.EnableCarSpwanPosNumList.Count;
+            this.CarPosNumList.Add(this.EnableCarSpwanPosNumList[num6]);
+            this.EnableCarSpwanPosNumList.RemoveAt(num6);
+            num6 = (UnityEngine.Random.Range(0, this.EnableBusSpwanPosNumList.Count) + DateTime.Now.Second) % this.EnableBusSpwanPosNumList.Count;
+            this.BusPosNumList.Add(this.EnableBusSpwanPosNumList[num6]);
+            this.EnableBusSpwanPosNumList.RemoveAt(num6);
+        }
+        for (int k = 0; k < this.vehicleCount; k++)
+        {
+            GameObject gameObject7 = (GameObject)this.CarObjList[k];
+            int num7 = (int)this.CarPosNumList[k];
+            float y = 0f;
+            GameObject[] array8 = array4;
+            for (int i = 0; i < array8.Length; i++)
+            {
+                GameObject gameObject8 = array8[i];
+                if ((int)gameObject8.transform.localScale.z == num7)
+                {
+                    // Vehicles sit at height 0; the waypoint's y is kept as a speed value and
+                    // written into EndPos's scale x.
+                    gameObject7.transform.position = new Vector3(gameObject8.transform.position.x, 0f, gameObject8.transform.position.z);
+                    gameObject7.transform.eulerAngles = new Vector3(0f, gameObject8.transform.eulerAngles.y, 0f);
+                    y = gameObject8.transform.position.y;
+                }
+                if ((int)gameObject8.transform.localScale.z == num7 + 1)
+                {
+                    // EndPos holds the next waypoint's world position in its local position, and
+                    // its scale carries the waypoint index in z.
+                    gameObject7.transform.FindChild("EndPos").localPosition = gameObject8.transform.position;
+                    gameObject7.transform.FindChild("EndPos").localEulerAngles = gameObject8.transform.eulerAngles;
+                    gameObject7.transform.FindChild("EndPos").localScale = gameObject8.transform.localScale;
+                }
+                gameObject7.transform.FindChild("EndPos").localScale = new Vector3(y, gameObject7.transform.FindChild("EndPos").localScale.y, gameObject7.transform.FindChild("EndPos").localScale.z);
+                gameObject7.GetComponent<csVehicleMove>().InitStart();
+            }
+            GameObject gameObject9 = (GameObject)this.BusObjList[k];
+            num7 = (int)this.BusPosNumList[k];
+            GameObject[] array9 = array6;
+            for (int i = 0; i < array9.Length; i++)
+            {
+                GameObject gameObject10 = array9[i];
+                if ((int)gameObject10.transform.localScale.z == num7)
+                {
+                    gameObject9.transform.position = new Vector3(gameObject10.transform.position.x, 0f, gameObject10.transform.position.z);
+                    gameObject9.transform.eulerAngles = new Vector3(0f, gameObject10.transform.eulerAngles.y, 0f);
+                    y = gameObject10.transform.position.y;
+                }
+                if ((int)gameObject10.transform.localScale.z == num7 + 1)
+                {
+                    gameObject9.transform.FindChild("EndPos").localPosition = gameObject10.transform.position;
+                    gameObject9.transform.FindChild("EndPos").localEulerAngles = gameObject10.transform.eulerAngles;
+                    gameObject9.transform.FindChild("EndPos").localScale = gameObject10.transform.localScale;
+                }
+                gameObject9.transform.FindChild("EndPos").localScale = new Vector3(y, gameObject9.transform.FindChild("EndPos").localScale.y, gameObject9.transform.FindChild("EndPos").localScale.z);
+                gameObject9.GetComponent<csVehicleMove>().InitStart();
+            }
+        }
+        this.VehiclesInited = true;
+    }
+    private void Update()
+    {
+    }
+    public void MoveVehiclePos(GameObject vehicleGO)
+    {
+        // The index of the waypoint just reached is stored in EndPos's localScale.z.
+        Transform transform = vehicleGO.transform.FindChild("EndPos");
+        int num = (int)transform.localScale.z;
+        num++;
+        if (vehicleGO.tag == "BackCar")
+        {
+            // Past the last waypoint the vehicle jumps back to waypoint 0 and heads for waypoint
+            // 1; the speed from waypoint 0's height is converted by GetSecondSpeed.
+            if (num >= this.CarPosList.Count)
+            {
+                float y = ((GameObject)this.CarPosList[0]).transform.position.y;
+                vehicleGO.transform.position = new Vector3(((GameObject)this.CarPosList[0]).transform.position.x, 0f, ((GameObject)this.CarPosList[0]).transform.position.z);
+                vehicleGO.transform.eulerAngles = new Vector3(0f, ((GameObject)this.CarPosList[0]).transform.eulerAngles.y, 0f);
+                transform.localPosition = ((GameObject)this.CarPosList[1]).transform.position;
+                transform.localEulerAngles = ((GameObject)this.CarPosList[1]).transform.eulerAngles;
+                transform.localScale = new Vector3(this.GetSecondSpeed(y), ((GameObject)this.CarPosList[1]).transform.localScale.y, ((GameObject)this.CarPosList[1]).transform.localScale.z);
+                return;
+            }
+            // Otherwise the speed in scale x is kept while the target moves to the next waypoint.
+            float x = transform.localScale.x;
+            transform.localPosition = ((GameObject)this.CarPosList[num]).transform.position;
+            transform.localEulerAngles = ((GameObject)this.CarPosList[num]).transform.eulerAngles;
+            transform.localScale = new Vector3(x, ((GameObject)this.CarPosList[num]).transform.localScale.y, ((GameObject)this.CarPosList[num]).transform.localScale.z);
+        }
+        else
+        {
+            if (num >= this.BusPosList.Count)
+            {
+                float y2 = ((GameObject)this.BusPosList[0]).transform.position.y;
+                vehicleGO.transform.position = new Vector3(((GameObject)this.BusPosList[0]).transform.position.x, 0f, ((GameObject)this.BusPosList[0]).transform.position.z);
+                vehicleGO.transform.eulerAngles = new Vector3(0f, ((GameObject)this.BusPosList[0]).transform.eulerAngles.y, 0f);
+                transform.localPosition = ((GameObject)this.BusPosList[1]).transform.position;
+                transform.localEulerAngles = ((GameObject)this.BusPosList[1]).transform.eulerAngles;
+                transform.localScale = new Vector3(this.GetSecondSpeed(y2), ((GameObject)this.BusPosList[1]).transform.localScale.y, ((GameObject)this.BusPosList[1]).transform.localScale.z);
+                return;
+            }
+            float x2 = transform.localScale.x;
+            transform.localPosition = ((GameObject)this.BusPosList[num]).transform.position;
+            transform.localEulerAngles = ((GameObject)this.BusPosList[num]).transform.eulerAngles;
+            transform.localScale = ((GameObject)this.BusPosList[num]).transform.localScale;
+            transform.localScale = new Vector3(x2, ((GameObject)this.BusPosList[num]).transform.localScale.y, ((GameObject)this.BusPosList[num]).transform.localScale.z);
+        }
+    }
+    /// <summary>
+    /// Converts metres per second to kilometres per hour: 10 m/s is 36 km/h.
+    /// </summary>
+    private float GetHourSpeed(float secondspeed)
+    {
+        return secondspeed * 3.6f;
+    }
+    private float GetSecondSpeed(float hourspeed)
+    {
+        return hourspeed / 3.6f;
+    }
+}
