@@ -114,9 +114,6 @@ public class csBLBusMove : MonoBehaviour
         {
             gValue.Motor = 0f;
         }
-        // Motor is set back to 1 here, so the value from the speed check above is not what the
-        // torque below uses.
-        gValue.Motor = 1f;
         if (gValue.fIsForward)
         {
             FL_Wheel.motorTorque = gValue.MaxTorque * gValue.Motor;

@@ -34,9 +34,9 @@ public class csBLMapManager : MonoBehaviour {
 
 		constMaxMapCount = 20;
 
-		// The count of assets here sets how many building variants are used; zero assets makes the
-		// modulo below divide by zero.
-		UnityEngine.Object[] infos = Resources.LoadAll("Buildings/RoadSN");
+		// The count of buildings in the folder csBLMapInfo loads from sets how many variants are
+		// used; zero assets makes the modulo below divide by zero.
+		UnityEngine.Object[] infos = Resources.LoadAll("Buildings/BuildingSN");
 		AllBuildCounts = infos.Length;
 		
 		for(int i=0; i<constMaxMapCount; i++){
