@@ -261,8 +261,8 @@ public class csVehicleMove : MonoBehaviour {
 
     /// <summary>
     /// Fits a constant-acceleration leg: speed goes from the stored speed to the target speed over
-    /// distance d. For a uniform change T = 2d / Δv, a = Δv / T; e.g. d = 20 m and 36 to 0 km/h
-    /// gives Δv = -10 m/s, T = -4 and a = 2.5, so T and a flip sign when slowing down.
+    /// distance d. For a uniform change T = 2d / (v0 + v1), a = Δv / T; e.g. d = 20 m and 36 to 0
+    /// km/h gives T = 4 s and a = -2.5 m/s².
     /// </summary>
     void CalcPhysics(float movetime)
     {
@@ -297,7 +297,7 @@ public class csVehicleMove : MonoBehaviour {
             }
             else
             {
-                T = 2 * distance / GetSecondSpeed(InitSpeed_s - startSpeed);
+                T = 2 * distance / GetSecondSpeed(InitSpeed_s + startSpeed);
                 if (T == 0f)
                 {
                     linerA = 0f;
@@ -352,7 +352,7 @@ public class csVehicleMove : MonoBehaviour {
             }
             else
             {
-                T = 2 * distance / GetSecondSpeed(endSpeed - startSpeed);
+                T = 2 * distance / GetSecondSpeed(endSpeed + startSpeed);
                 if (T == 0f)
                 {
                     linerA = 0f;
@@ -535,6 +535,7 @@ public class csVehicleMove : MonoBehaviour {
 
     public bool MoveNext()
     {
+        mainBus.GetComponent<csVehicleManager1>().MoveVehiclePos(gameObject);
         return true;
     }
 
