@@ -1065,7 +1065,7 @@ public class csVehicleManager : MonoBehaviour {
 							}else{
 								// x 2 and z tempNextX-15 place the follow target 15 m short of the
 								// vehicle ahead in the probe frame.
-								calctargetpos.position = new Vector3(2f, tempNextX-15f, 0f);
+								calctargetpos.position = new Vector3(2f, 0f, tempNextX-15f);
 								
 								tempFRect.position = tempBusObj.transform.FindChild("CollFLPos").position;
 								tempFRect.eulerAngles = tempBusObj.transform.eulerAngles;
@@ -1352,7 +1352,7 @@ public class csVehicleManager : MonoBehaviour {
 							if(GetToEndDistance(tempCarObj)<(tempNextX-15f)){
 								tempPos = new Vector3(0f, 0f, 0f);
 							}else{
-								calctargetpos.position = new Vector3(2f, tempNextX-15f, 0f);
+								calctargetpos.position = new Vector3(2f, 0f, tempNextX-15f);
 								
 								tempFRect.position = tempCarObj.transform.FindChild("CollFLPos").position;
 								tempFRect.eulerAngles = tempCarObj.transform.eulerAngles;
