@@ -298,7 +298,7 @@ public class csVehicleMove1 : MonoBehaviour {
 					myTransform.position = new Vector3(myTransform.position.x + curmove.x, 0f, myTransform.position.z + curmove.z);
 				
 					Vector3 LocalInfo = EndInfo.localScale;
-					LocalInfo.x = CurVelocity_s;
+					LocalInfo.x = GetHourSpeed(CurVelocity_s);
 					EndInfo.localScale = LocalInfo;	
 				}				
 			}
