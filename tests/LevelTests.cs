@@ -115,4 +115,327 @@ public class LevelTests : SceneTest
 		Scenes.Run(1f);
 		Assert.Equal(gap, g.transform.position.z - follower.transform.position.z, 2);
 	}
+
+	static Transform Wheel(csGlobal g, string w) { return g.transform.FindChild("Wheel/Wheel_" + w + "/Wheel_" + w + "_Collider"); }
+
+	/// <summary>Walks the bus tile by tile, as the map expects, to the first straight road from the third on.</summary>
+	static int WalkToStraightRoad(csGlobal g)
+	{
+		object[] tiles = Tiles(g);
+		int k = 3;
+		while (Start(tiles[k]) == "S" ? End(tiles[k]) != "N" : End(tiles[k]) == "N") k++;
+		for (int i = 1; i <= k; i++) {
+			Place(g, new Vector3(X(tiles[i]) * 200, 0, Z(tiles[i]) * 200), 0);
+			Scenes.Run(Scenes.Step);
+		}
+		float heading = End(tiles[k]) == "N" ? 0 : End(tiles[k]) == "E" ? 90 : 270;
+		Place(g, (Vector3)g.gScore.TargetCosList[k - 1], heading);
+		Scenes.Run(Scenes.Step);
+		return k;
+	}
+
+	[Fact]
+	public void ThePedalsTheWheelAndTheViewsDriveTheBus()
+	{
+		ConstValue.fTopShowed = ConstValue.fBackShowed = false;
+		csGlobal g = Start();
+		Scenes.Press(Screen.width * 0.95f, Screen.height * 0.88f);
+		Scenes.Run(2f);
+		Assert.Equal(0.8f, g.Motor, 2);
+		Assert.Equal(12f, Wheel(g, "FL").GetComponent<WheelCollider>().motorTorque, 1);
+		Assert.InRange(g.curSpeed_s, 4f, 5.5f);
+
+		Scenes.Press(Screen.width * 0.9f, Screen.height * 0.1f);
+		Scenes.Run(0.2f);
+		Assert.True(g.fTopView);
+		Assert.Equal(0.8f, g.Motor, 2);
+		Scenes.Release();
+		Scenes.Run(Scenes.Step * 2);
+		Assert.False(g.fTopView);
+		Assert.True(ConstValue.fTopShowed);
+		Assert.False(Scenes.Board.GetComponent<csBoardNGI>().goTopIndicator.activeSelf);
+
+		Scenes.Press(Screen.width * 0.1f, Screen.height * 0.2f);
+		Scenes.Run(0.1f);
+		Scenes.Release();
+		Scenes.Run(Scenes.Step * 2);
+		Assert.True(g.fHeadBackView);
+		Assert.True(ConstValue.fBackShowed);
+		Vector2 c = g.HandleCenterPosR;
+		for (int a = 180; a <= 192; a += 3) {
+			Scenes.Press(c.x + 100 * Mathf.Cos(a * Mathf.Deg2Rad), c.y + 100 * Mathf.Sin(a * Mathf.Deg2Rad));
+			Scenes.Run(Scenes.Step);
+		}
+		Scenes.Run(Scenes.Step);
+		Assert.Equal(12f, g.curHandleSteer, 1);
+		Assert.Equal(348f, Scenes.Board.transform.FindChild("spriteHandler").localEulerAngles.z, 1);
+		Assert.True(Wheel(g, "FL").localEulerAngles.y > 0f);
+
+		Scenes.Press(Screen.width * 0.85f, Screen.height * 0.8f);
+		Scenes.Run(0.1f);
+		Assert.Equal(0.5f, g.Brake, 2);
+		Assert.Equal(25f, Wheel(g, "BL").GetComponent<WheelCollider>().brakeTorque, 1);
+		Assert.True(g.curBackLight);
+		Scenes.Release();
+		Scenes.Run(Scenes.Step);
+		Scenes.Press(Screen.width * 0.1f, Screen.height * 0.2f);
+		Scenes.Run(0.1f);
+		Scenes.Release();
+		Scenes.Run(Scenes.Step);
+		Assert.False(g.fHeadBackView);
+	}
+
+	[Fact]
+	public void WheelsScoreOnTheRightLaneAndLoseOffItOrOffTheGround()
+	{
+		csGlobal g = Start();
+		int k = WalkToStraightRoad(g);
+		Assert.Equal(k, g.gScore.curTargetNum);
+		Scenes.Press(Screen.width * 0.95f, Screen.height * 0.88f);
+		Scenes.Run(2f);
+		Scenes.Release();
+		Assert.True(g.WLFL_Score > 3f);
+		Assert.Equal(new[] { g.WLFL_Score, g.WLFL_Score, g.WLFL_Score }, new[] { g.WLFR_Score, g.WLBL_Score, g.WLBR_Score });
+		Assert.True(g.gScore.FLPart.activeSelf);
+		Assert.True(g.RoadingTime > 2f);
+
+		float before = g.WLFL_Score;
+		object tile = Tiles(g)[k];
+		Place(g, new Vector3(X(tile) * 200 - 50, 0, Z(tile) * 200 - 50), g.transform.eulerAngles.y);
+		Scenes.Press(Screen.width * 0.95f, Screen.height * 0.88f);
+		Scenes.Run(1f);
+		Scenes.Release();
+		Assert.Equal("GROUND", g.groundtypeFL);
+		Assert.True(g.WLFL_Score < before);
+		Assert.False(g.gScore.fBonousEnable);
+		Assert.False(g.gScore.goBonousMark.activeSelf);
+		Assert.True(g.gBlood.BloodAlpha > 0f);
+
+		g.transform.position = g.transform.position + new Vector3(0, 3, 0);
+		g.transform.eulerAngles = new Vector3(0, 0, 60);
+		Scenes.Run(5f);
+		Assert.False(g.groundedFL);
+		Assert.Equal(-(10 * 200 - 10 * 5f), g.WLFL_Score);
+		Assert.Equal(-2000f, g.WLFR_Score);
+		Assert.Equal(0f, g.UserData.Health);
+	}
+
+	[Fact]
+	public void HardBrakingAndCollisionsCostHealthAndHardHitsABlackMark()
+	{
+		csGlobal g = Start();
+		foreach (csVehicleMove1 v in Object.FindObjectsOfType<csVehicleMove1>()) v.transform.position = new Vector3(0, 0, -2000);
+		Scenes.Press(Screen.width * 0.95f, Screen.height * 0.94f);
+		Scenes.Run(9f);
+		Scenes.Press(Screen.width * 0.85f, Screen.height * 0.94f);
+		Scenes.Run(0.5f);
+		Scenes.Release();
+		Assert.InRange(g.UserData.Health, 0.9f, 0.999f);
+
+		float health = g.UserData.Health;
+		GameObject car = new GameObject("car");
+		car.tag = "BackCar";
+		car.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+		car.transform.position = g.transform.position + g.transform.forward * 7 + new Vector3(0, 1, 0);
+		float speed = g.curSpeed_s;
+		Scenes.Run(Scenes.Step * 3);
+		Assert.True(speed * g.constCollW > g.constAccidentCause);
+		Assert.Equal(1, g.UserData.BlackMarks);
+		Assert.Equal(1f, g.gBlood.BloodAlpha, 1);
+		Assert.True(g.SndCrashGO.audio.isPlaying);
+		Assert.Equal(health - speed * g.constCollW, g.UserData.Health, 2);
+		Assert.Equal(1, Saved().BlackMarks);
+
+		Scenes.Run(1.2f);
+		health = g.UserData.Health;
+		GameObject parked = Object.Instantiate(Resources.Load("ParkBuses/Bus1")) as GameObject;
+		parked.transform.position = g.transform.position + g.transform.forward * 12;
+		Scenes.Run(Scenes.Step * 5);
+		speed = g.curSpeed_s;
+		Scenes.Run(Scenes.Step);
+		Assert.Equal(health - speed * g.constCollW * 4, g.UserData.Health, 2);
+		Assert.Equal(1, g.UserData.BlackMarks);
+	}
+
+	static void ParkAndTurnTheKey(csGlobal g, float parkOffset)
+	{
+		Place(g, g.MainParkPos.position + new Vector3(parkOffset, 0, 0), g.MainParkPos.eulerAngles.y);
+		g.RoadingTime = 100;
+		g.ParkingTime = 10;
+		g.WLFL_Score = g.WLFR_Score = g.WLBL_Score = g.WLBR_Score = 1000;
+		Scenes.Board.SendMessage("btnKeyClicked");
+		Scenes.Run(Scenes.Step);
+	}
+
+	[Fact]
+	public void TheKeyScoresTheRoadAndTheParkingAndEndsTheLevel()
+	{
+		ConstValue.AdTime = 200;
+		int ads = ConstValue.ADFullShowTimes;
+		csGlobal g = Start();
+		ParkAndTurnTheKey(g, 0);
+		float a = 10 * 400 + (2000 - 10 * 5) * 2;
+		Assert.Equal(4000 / a * 100 * 1.5f, g.RoadScore, 2);
+		Assert.Equal(0f, g.RoadBonousScore);
+		Assert.Equal(600f, g.ParkScore, 2);
+		Assert.Equal(50f, g.ParkBonousScore, 2);
+		Assert.True(g.fSuccessLevel && g.fRecordView);
+		Assert.Equal(g.LevelScore, Saved().Score, 2);
+		Assert.Equal(1, Saved().LevelMark);
+		Assert.Equal("Success!\nCongratulation!\nYour Level Up!", Scenes.Find<UILabel>(Scenes.Results, "lblResult").text);
+		Assert.Equal(((int)g.LevelScore).ToString(), Scenes.Find<UILabel>(Scenes.Results, "lblScore").text);
+		Assert.Equal("100s", Scenes.Find<UILabel>(Scenes.Results, "lblRoadingTime").text);
+		Assert.True(g.gScore.goBonousMark.GetComponent<ParticleSystem>().isPlaying);
+		Assert.Equal(ads + 1, ConstValue.ADFullShowTimes);
+		Assert.Equal("displayInterstital", AdMobAndroid.calls.Last());
+
+		// A bus of type 2 weighs the parking scores, and a bus off the bay fails the level.
+		Scenes.Setup(SaveFolder);
+		Save(u => { u.BusType = 2; u.LevelMark = 0; });
+		g = Start();
+		ParkAndTurnTheKey(g, 0);
+		Assert.Equal(840f, g.ParkScore, 2);
+		Assert.Equal(70f, g.ParkBonousScore, 2);
+
+		Scenes.Setup(SaveFolder);
+		float score = Saved().Score;
+		g = Start();
+		ParkAndTurnTheKey(g, 3);
+		Assert.Equal(0f, g.ParkScore);
+		Assert.False(g.fSuccessLevel);
+		Assert.Equal(score, Saved().Score);
+		Assert.Equal("Failed", Scenes.Find<UILabel>(Scenes.Results, "lblResult").text);
+	}
+
+	[Fact]
+	public void AnAccidentEndsTheLevelBeforeAnyScore()
+	{
+		Save(u => u.BlackMarks = 5);
+		csGlobal g = Start();
+		ParkAndTurnTheKey(g, 0);
+		Assert.Equal(0f, g.LevelScore);
+		Assert.False(g.fSuccessLevel);
+		Assert.True(g.fRecordView);
+		Assert.False(g.gScore.goBonousMark.activeSelf);
+		Assert.Equal("You lost licence!", Scenes.Find<UILabel>(Scenes.Results, "lblResult").text);
+	}
+
+	[Fact]
+	public void TheReplayPutsTheBusAndTrafficWhereTheyWereRecorded()
+	{
+		csGlobal g = Start();
+		Scenes.Press(Screen.width * 0.95f, Screen.height * 0.88f);
+		Scenes.Run(2f);
+		Scenes.Press(Screen.width * 0.85f, Screen.height * 0.94f);
+		Scenes.Run(2f);
+		Scenes.Release();
+		Vector3[] recorded = g.mainbusRecordArray.Cast<csMainBusRecordData>().Select(r => r.mainpos).ToArray();
+		Scenes.Board.SendMessage("btnKeyClicked");
+		Scenes.Run(Scenes.Step * 50);
+		Assert.Equal(recorded[49], g.transform.position);
+		csVehicleRecordData frame = (csVehicleRecordData)g.vehicleRecordArray[((csMainBusRecordData)g.mainbusRecordArray[49]).VehicleInfoNo];
+		GameObject[] buses = Object.FindObjectsOfType<csVehicleMove1>().Where(v => v.gameObject.tag == "BackBus").Select(v => v.gameObject).ToArray();
+		Assert.Contains(buses, b => b.transform.position == frame.buspos[0] && b.transform.FindChild("Graphics").gameObject.activeSelf);
+		Assert.True(Scenes.Board.transform.FindChild("btnRecordView").gameObject.activeSelf);
+		Assert.False(Scenes.Board.transform.FindChild("spriteAccel").gameObject.activeSelf);
+
+		Scenes.Run(recorded.Length * Scenes.Step);
+		Assert.Equal(recorded.Last(), g.transform.position);
+		Assert.True(g.gScore.fStopScore);
+		Assert.False(g.transform.FindChild("SndEngine").GetComponent<AudioSource>().isPlaying);
+
+		Scenes.Board.SendMessage("btnRecordViewClicked");
+		Scenes.Run(Scenes.Step);
+		Assert.Equal(recorded[0], g.transform.position);
+		Assert.False(g.gScore.fStopScore);
+	}
+
+	[Fact]
+	public void TheDashboardBarsFollowTheLevel()
+	{
+		csGlobal g = Start();
+		g.UserData.Health = 0.4f;
+		g.RoadingTime = 75;
+		g.WLFL_Score = 975;
+		g.WLFR_Score = -1000;
+		Scenes.Press(Screen.width * 0.95f, Screen.height * 0.88f);
+		Scenes.Run(0.5f);
+		Transform b = Scenes.Board.transform;
+		Assert.Equal(0.6f, b.FindChild("spriteHealthBar").localScale.x, 3);
+		Assert.Equal(0.5f, b.FindChild("spriteRoadingTimeBar").localScale.x, 3);
+		Assert.Equal(0.6f, b.FindChild("spriteAccel").localScale.y, 3);
+		Assert.Equal(0.5f, b.FindChild("spriteWFFL").localScale.x, 3);
+		Assert.Equal(0f, b.FindChild("spriteWF_FL").localScale.x);
+		Assert.Equal(0.5f, b.FindChild("spriteWF_FR").localScale.x, 3);
+		Assert.Equal("1", Scenes.Find<UILabel>(Scenes.Board, "lblLevel").text);
+		Assert.False(b.FindChild("btnKey").gameObject.activeSelf);
+		Scenes.Release();
+		Scenes.Press(Screen.width * 0.85f, Screen.height * 0.94f);
+		Scenes.Run(1f);
+		Assert.True(b.FindChild("btnKey").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheSocialButtonsAnswerOnceTheResultsShow()
+	{
+		GameFacebook.fLogined = false;
+		FacebookAndroid.logout();
+		Save(u => { u.LastUpdateScore = 3; u.Licence = 12; u.Score = 250; });
+		csGlobal g = Start();
+		UIButton post = Scenes.Find<UIButton>(Scenes.Social, "btnPostScreen");
+		UILabel label = Scenes.Find<UILabel>(Scenes.Social, "lblSocialResult");
+		Assert.False(post.isEnabled);
+		ParkAndTurnTheKey(g, 3);
+		Assert.True(post.isEnabled);
+
+		Scenes.Social.SendMessage("btnSubmitFacebookClick");
+		Assert.StartsWith("Not Logined!", label.text);
+		Scenes.Social.SendMessage("btnFBLoginClick");
+		Scenes.Social.SendMessage("btnSubmitFacebookClick");
+		Assert.False(post.isEnabled);
+		Scenes.Run(Scenes.Step);
+		Assert.Equal("Submitting to Facebook Success!", label.text);
+		Assert.True(post.isEnabled);
+		uint posted = 0;
+		Prime31.Facebook.instance.graphRequest("me/scores", (error, result) => posted = (uint)((IDictionary)((IList)((IDictionary)result)["data"])[0])["score"]);
+		Assert.Equal(325250u, posted);
+
+		FacebookAndroid.logout();
+		FacebookAndroid.userCancels = true;
+		Scenes.Social.SendMessage("btnPostScreenClick");
+		FacebookAndroid.userCancels = false;
+		Scenes.Run(Scenes.Step);
+		Assert.Equal("Posting screen Failed!\nTry again", label.text);
+
+		Scenes.Social.SendMessage("btnInviteClick");
+		GameFacebook.fProcessing = true;
+		Scenes.Run(ConstValue.SocialMaxTime + 0.1f);
+		Assert.Equal("Try again!", label.text);
+		Assert.False(GameFacebook.fProcessing);
+
+		Scenes.Social.SendMessage("btnSubmitGoogleClick");
+		Scenes.Run(Scenes.Step);
+		Assert.Equal("Submitting to Google Leaderboard Success!", label.text);
+		Assert.Equal(12 * 100000 + (int)g.LevelScore, Social.scores[ConstValue.GetLeaderboardID(1)]);
+	}
+
+	[Fact]
+	public void TheSoundFollowsThePedals()
+	{
+		csGlobal g = Start();
+		AudioSource accel = g.transform.FindChild("SndAcceler").GetComponent<AudioSource>();
+		AudioSource brake = g.transform.FindChild("SndBrake").GetComponent<AudioSource>();
+		AudioSource engine = g.transform.FindChild("SndEngine").GetComponent<AudioSource>();
+		Scenes.Press(Screen.width * 0.95f, Screen.height * 0.88f);
+		Scenes.Run(2f);
+		Assert.True(accel.isPlaying);
+		Assert.False(engine.isPlaying);
+		Scenes.Press(Screen.width * 0.85f, Screen.height * 0.8f);
+		Scenes.Run(0.5f);
+		Assert.True(brake.isPlaying);
+		Assert.False(accel.isPlaying);
+		Scenes.Release();
+		Scenes.Run(0.1f);
+		Assert.True(engine.isPlaying);
+	}
 }
