@@ -82,6 +82,8 @@ public class OtherTests : SceneTest
 	{
 		Scenes.Level();
 		Scenes.Run(Scenes.Step);
+		// The level's own traffic is sent away, so only the variant's vehicles share the road.
+		foreach (csVehicleMove1 v in Object.FindObjectsOfType<csVehicleMove1>()) v.transform.position = new Vector3(0, 0, -3000);
 		Scenes.MainBus().GetComponent<csVehicleManager1>().InitVehicles();
 		return Object.FindObjectsOfType<csVehicleMove>().Where(m => m.Inited).ToArray();
 	}
@@ -93,9 +95,20 @@ public class OtherTests : SceneTest
 		Assert.Equal(20, movers.Length);
 		GameObject[] points = GameObject.FindGameObjectsWithTag("CarPos").OrderBy(p => p.transform.localScale.z).ToArray();
 		Assert.All(movers.Where(m => m.VehicleName == "BackCar"), m => Assert.Contains(points, p => p.transform.localEulerAngles.x == 1f && p.transform.position.x == m.transform.position.x && p.transform.position.z == m.transform.position.z));
-		float[] targets = movers.Select(m => m.tEndPos.localScale.z).ToArray();
+		// Passing its target hands a vehicle on to the next point.
+		csVehicleMove next = movers.First(m => m.VehicleName == "BackCar");
+		Vector3 target = new Vector3(next.tEndPos.localPosition.x, 0, next.tEndPos.localPosition.z);
+		Vector3 way = (target - next.transform.position).normalized;
+		next.transform.position = target - way * 2.1f;
+		next.transform.eulerAngles = new Vector3(0, (float)System.Math.Atan2(way.x, way.z) * Mathf.Rad2Deg, 0);
+		next.vecEndPos = target;
+		float number = next.tEndPos.localScale.z;
+		for (int i = 0; i < 50 && next.tEndPos.localScale.z == number; i++) Scenes.Run(Scenes.Step);
+		Assert.Equal(number + 1 < points.Length ? number + 1 : 1, next.tEndPos.localScale.z);
+
+		Vector3[] start = movers.Select(m => m.transform.position).ToArray();
 		Scenes.Run(1f);
-		Assert.All(Enumerable.Range(0, 20), i => Assert.NotEqual(targets[i], movers[i].tEndPos.localScale.z));
+		Assert.All(Enumerable.Range(0, 20), i => Assert.True((movers[i].transform.position - start[i]).magnitude > 1f));
 
 		csVehicleMove car = movers.First(m => m.VehicleName == "BackCar");
 		car.tEndPos.localScale = new Vector3(40, 1, points.Length - 1);
@@ -108,7 +121,6 @@ public class OtherTests : SceneTest
 	public void AVariantVehicleSlowsBehindAnotherSeenByItsRays()
 	{
 		csVehicleMove[] movers = StartTheVariant();
-		foreach (csVehicleMove1 v in Object.FindObjectsOfType<csVehicleMove1>()) v.transform.position = new Vector3(0, 0, -3000);
 		foreach (csVehicleMove m in movers) m.transform.position = new Vector3(0, 0, -3000);
 		GameObject bus = Scenes.MainBus();
 		bus.transform.position = new Vector3(7, 0, 175);
