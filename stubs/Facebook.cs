@@ -79,7 +79,6 @@ namespace Prime31
 		/// <summary>The one player of this local session.</summary>
 		public const string MyId = "1", MyName = "Player";
 		uint? score;
-		public readonly List<byte[]> images = new List<byte[]>();
 
 		public void graphRequest(string path, Action<string, object> completion) { graphRequest(path, HTTPVerb.GET, null, completion); }
 		public void graphRequest(string path, HTTPVerb verb, Action<string, object> completion) { graphRequest(path, verb, null, completion); }
@@ -102,7 +101,6 @@ namespace Prime31
 
 		public void postImage(byte[] image, string message, Action<string, object> completion)
 		{
-			images.Add(image);
 			completion(null, true);
 		}
 	}

@@ -28,7 +28,6 @@ namespace UnityEngine
 		public static void Frame(float deltaTime)
 		{
 			Time.deltaTime = deltaTime;
-			Time.time += deltaTime;
 			for (bool any = true; any; ) {
 				any = false;
 				foreach (Behaviour b in Live()) {
@@ -41,7 +40,6 @@ namespace UnityEngine
 			Physics.Step(deltaTime);
 			foreach (Behaviour b in Live()) if (b.started) Call(b, "Update");
 			foreach (Behaviour b in Live()) if (b.started) Call(b, "LateUpdate");
-			Time.frameCount++;
 		}
 
 		static List<Behaviour> Live()
@@ -62,8 +60,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime;
-		public static float time;
-		public static int frameCount;
 	}
 
 	public enum RuntimePlatform { WindowsPlayer, LinuxPlayer, Android, IPhonePlayer }
@@ -115,10 +111,10 @@ namespace UnityEngine
 		public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
 	}
 
+	/// <summary>There is no editor console, so logged messages go nowhere.</summary>
 	public static class Debug
 	{
-		public static bool quiet = true;
-		public static void Log(object message) { if (!quiet) Console.WriteLine(message); }
+		public static void Log(object message) { }
 	}
 
 	public static class Social

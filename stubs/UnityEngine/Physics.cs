@@ -40,7 +40,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Vector3 point;
-		public float distance;
 		public Collider collider;
 	}
 
@@ -118,7 +117,6 @@ namespace UnityEngine
 	public class Collision
 	{
 		public GameObject gameObject;
-		public Collider collider;
 	}
 
 	public static class Physics
@@ -153,7 +151,6 @@ namespace UnityEngine
 				if (enter <= 0f || enter > nearest) continue;
 				nearest = enter;
 				hit.collider = box;
-				hit.distance = enter;
 				hit.point = origin + d * enter;
 			}
 			return hit.collider != null;
@@ -192,8 +189,8 @@ namespace UnityEngine
 					KeyValuePair<Collider, Collider> pair = new KeyValuePair<Collider, Collider>(own, other);
 					now.Add(pair);
 					if (touching.Contains(pair)) continue;
-					r.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = other.gameObject, collider = other });
-					other.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = r.gameObject, collider = own });
+					r.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = other.gameObject });
+					other.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = r.gameObject });
 				}
 			}
 			touching = now;
