@@ -7,10 +7,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Collider : Component
-	{
-		public bool enabled = true;
-	}
+	public class Collider : Component { public bool enabled = true; }
 
 	public class BoxCollider : Collider
 	{
@@ -30,18 +27,9 @@ namespace UnityEngine
 	}
 
 	public struct JointSpring { public float spring; }
-
-	public struct WheelHit
-	{
-		public Vector3 point;
-		public Collider collider;
-	}
-
-	public struct RaycastHit
-	{
-		public Vector3 point;
-		public Collider collider;
-	}
+	public struct WheelHit { public Vector3 point; public Collider collider; }
+	public struct RaycastHit { public Vector3 point; public Collider collider; }
+	public class Collision { public GameObject gameObject; }
 
 	public class WheelCollider : Collider
 	{
@@ -112,11 +100,6 @@ namespace UnityEngine
 			transform.position = transform.position + transform.forward * speed * dt;
 			foreach (WheelCollider w in wheels) w.rpm = speed / (2f * Mathf.PI * w.radius) * 60f;
 		}
-	}
-
-	public class Collision
-	{
-		public GameObject gameObject;
 	}
 
 	public static class Physics
