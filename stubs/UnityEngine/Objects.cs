@@ -24,8 +24,7 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			GameObject go = original as GameObject ?? ((Component)original).gameObject;
-			return GameObject.Clone(go, null, true);
+			return GameObject.Clone((GameObject)original);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
@@ -45,16 +44,11 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
+		/// <summary>Destroys a game object with its children, at once.</summary>
 		public static void Destroy(Object obj)
 		{
 			if (!obj) return;
-			GameObject go = obj as GameObject;
-			if (go == null) {
-				Component c = (Component)obj;
-				c.destroyed = true;
-				c.gameObject.components.Remove(c);
-				return;
-			}
+			GameObject go = (GameObject)obj;
 			go.transform.SetParent(null);
 			go.DestroyTree();
 		}
@@ -158,11 +152,11 @@ namespace UnityEngine
 		/// with their public fields. A field that points inside the copied hierarchy is pointed at
 		/// the copy; anything else keeps its reference.
 		/// </summary>
-		internal static GameObject Clone(GameObject source, Transform parent, bool inScene)
+		internal static GameObject Clone(GameObject source)
 		{
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
-			GameObject copy = CopyTree(source, parent, inScene, map, pairs);
+			GameObject copy = CopyTree(source, null, map, pairs);
 			foreach (KeyValuePair<Component, Component> p in pairs) {
 				foreach (FieldInfo f in p.Key.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) {
 					if (f.IsInitOnly || !IsCopied(f.FieldType)) continue;
@@ -182,9 +176,9 @@ namespace UnityEngine
 			return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t);
 		}
 
-		static GameObject CopyTree(GameObject source, Transform parent, bool inScene, Dictionary<Object, Object> map, List<KeyValuePair<Component, Component>> pairs)
+		static GameObject CopyTree(GameObject source, Transform parent, Dictionary<Object, Object> map, List<KeyValuePair<Component, Component>> pairs)
 		{
-			GameObject copy = new GameObject(source.name, inScene);
+			GameObject copy = new GameObject(source.name);
 			copy.tag = source.tag;
 			copy.active = source.active;
 			map[source] = copy;
@@ -200,7 +194,7 @@ namespace UnityEngine
 				pairs.Add(new KeyValuePair<Component, Component>(c, n));
 			}
 			foreach (Transform child in source.transform.children)
-				CopyTree(child.gameObject, copy.transform, inScene, map, pairs);
+				CopyTree(child.gameObject, copy.transform, map, pairs);
 			return copy;
 		}
 	}
@@ -209,7 +203,6 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
-		public string tag { get { return gameObject.tag; } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
