@@ -23,8 +23,8 @@ public class LevelTests : SceneTest
 	static object[] Tiles(csGlobal g) { return g.gMapManager.mapList.Cast<object>().ToArray(); }
 	static int X(object t) { return t is CMapInfo ? ((CMapInfo)t).x : ((CParkMapInfo)t).x; }
 	static int Z(object t) { return t is CMapInfo ? ((CMapInfo)t).z : ((CParkMapInfo)t).z; }
-	static string Start(object t) { return t is CMapInfo ? ((CMapInfo)t).start : ((CParkMapInfo)t).start; }
-	static string End(object t) { return t is CMapInfo ? ((CMapInfo)t).end : ((CParkMapInfo)t).end; }
+	static string StartSide(object t) { return t is CMapInfo ? ((CMapInfo)t).start : ((CParkMapInfo)t).start; }
+	static string EndSide(object t) { return t is CMapInfo ? ((CMapInfo)t).end : ((CParkMapInfo)t).end; }
 
 	[Fact]
 	public void StartPlaysTheLevelTheSavedMarksOpen()
@@ -53,9 +53,9 @@ public class LevelTests : SceneTest
 		string opposite = "NSEW";
 		for (int i = 1; i < tiles.Length; i++) {
 			Assert.Equal(1, System.Math.Abs(X(tiles[i]) - X(tiles[i - 1])) + System.Math.Abs(Z(tiles[i]) - Z(tiles[i - 1])));
-			Assert.Equal(opposite["SNWE".IndexOf(End(tiles[i - 1]))], Start(tiles[i])[0]);
+			Assert.Equal(opposite["SNWE".IndexOf(EndSide(tiles[i - 1]))], StartSide(tiles[i])[0]);
 		}
-		Assert.InRange(tiles.Skip(1).Take(10).Count(t => Start(t) != "S" ? End(t) == "N" : End(t) != "N"), 0, 1);
+		Assert.InRange(tiles.Skip(1).Take(10).Count(t => StartSide(t) != "S" ? EndSide(t) == "N" : EndSide(t) != "N"), 0, 1);
 		Assert.Equal(((CParkMapInfo)tiles[11]).parkset.transform.FindChild("MainParkRect"), g.MainParkPos);
 		Assert.Equal(4, Object.FindObjectsOfType<BoxCollider>().Count(b => b.gameObject.tag == "ParkBus"));
 
@@ -123,12 +123,12 @@ public class LevelTests : SceneTest
 	{
 		object[] tiles = Tiles(g);
 		int k = 3;
-		while (Start(tiles[k]) == "S" ? End(tiles[k]) != "N" : End(tiles[k]) == "N") k++;
+		while (StartSide(tiles[k]) == "S" ? EndSide(tiles[k]) != "N" : EndSide(tiles[k]) == "N") k++;
 		for (int i = 1; i <= k; i++) {
 			Place(g, new Vector3(X(tiles[i]) * 200, 0, Z(tiles[i]) * 200), 0);
 			Scenes.Run(Scenes.Step);
 		}
-		float heading = End(tiles[k]) == "N" ? 0 : End(tiles[k]) == "E" ? 90 : 270;
+		float heading = EndSide(tiles[k]) == "N" ? 0 : EndSide(tiles[k]) == "E" ? 90 : 270;
 		Place(g, (Vector3)g.gScore.TargetCosList[k - 1], heading);
 		Scenes.Run(Scenes.Step);
 		return k;
