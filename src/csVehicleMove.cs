@@ -496,9 +496,9 @@ public class csVehicleMove : MonoBehaviour {
     }
 
     /// <summary>
-    /// Only checked while following EndPos. Returns true when the two directions differ, which is
-    /// the case whenever the vehicle is not aimed exactly at vecEndPos; the exact float comparison
-    /// rarely gives false.
+    /// Only checked while following EndPos. Returns true when the directions to vecEndPos from one
+    /// metre behind the vehicle and from the vehicle point opposite ways, once it has passed the point,
+    /// or when it stands on the point.
     /// </summary>
     public bool ReachTarget()
     {
@@ -516,7 +516,7 @@ public class csVehicleMove : MonoBehaviour {
         u2dir = vecEndPos - transform.position;
         u2dir.Normalize();
 
-        if (u1dir != u2dir)
+        if (Vector3.Dot(u1dir, u2dir) <= 0f)
         {
             return true;
         }

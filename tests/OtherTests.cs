@@ -95,15 +95,22 @@ public class OtherTests : SceneTest
 		Assert.Equal(20, movers.Length);
 		GameObject[] points = GameObject.FindGameObjectsWithTag("CarPos").OrderBy(p => p.transform.localScale.z).ToArray();
 		Assert.All(movers.Where(m => m.VehicleName == "BackCar"), m => Assert.Contains(points, p => p.transform.localEulerAngles.x == 1f && p.transform.position.x == m.transform.position.x && p.transform.position.z == m.transform.position.z));
-		// Passing its target hands a vehicle on to the next point.
+		// A vehicle short of its target and heading off the line to it keeps it; passing it hands the vehicle on to the next point.
 		csVehicleMove next = movers.First(m => m.VehicleName == "BackCar");
 		Vector3 target = new Vector3(next.tEndPos.localPosition.x, 0, next.tEndPos.localPosition.z);
 		Vector3 way = (target - next.transform.position).normalized;
-		next.transform.position = target - way * 2.1f;
-		next.transform.eulerAngles = new Vector3(0, (float)System.Math.Atan2(way.x, way.z) * Mathf.Rad2Deg, 0);
+		next.transform.position = target - way * 10f;
+		next.transform.eulerAngles = new Vector3(0, (float)System.Math.Atan2(way.x, way.z) * Mathf.Rad2Deg + 20f, 0);
 		next.vecEndPos = target;
 		float number = next.tEndPos.localScale.z;
-		for (int i = 0; i < 50 && next.tEndPos.localScale.z == number; i++) Scenes.Run(Scenes.Step);
+		Scenes.Run(Scenes.Step);
+		Assert.Equal(number, next.tEndPos.localScale.z);
+		Vector3 last = next.transform.position;
+		for (int i = 0; i < 500 && next.tEndPos.localScale.z == number; i++) {
+			last = next.transform.position;
+			Scenes.Run(Scenes.Step);
+		}
+		Assert.True(Vector3.Dot(last - target, way) > 0f);
 		Assert.Equal(number + 1 < points.Length ? number + 1 : 1, next.tEndPos.localScale.z);
 
 		Vector3[] start = movers.Select(m => m.transform.position).ToArray();
