@@ -96,7 +96,8 @@ public class OtherTests : SceneTest
 		GameObject[] points = GameObject.FindGameObjectsWithTag("CarPos").OrderBy(p => p.transform.localScale.z).ToArray();
 		Assert.All(movers.Where(m => m.VehicleName == "BackCar"), m => Assert.Contains(points, p => p.transform.localEulerAngles.x == 1f && p.transform.position.x == m.transform.position.x && p.transform.position.z == m.transform.position.z));
 		// A vehicle short of its target and heading off the line to it keeps it; passing it hands the vehicle on to the next point.
-		csVehicleMove next = movers.First(m => m.VehicleName == "BackCar");
+		// One whose target is not the last point is taken, so it is not wrapped back to the start lot behind the cars there.
+		csVehicleMove next = movers.First(m => m.VehicleName == "BackCar" && m.tEndPos.localScale.z + 1 < points.Length);
 		Vector3 target = new Vector3(next.tEndPos.localPosition.x, 0, next.tEndPos.localPosition.z);
 		Vector3 way = (target - next.transform.position).normalized;
 		next.transform.position = target - way * 10f;
@@ -111,7 +112,7 @@ public class OtherTests : SceneTest
 			Scenes.Run(Scenes.Step);
 		}
 		Assert.True(Vector3.Dot(last - target, way) > 0f);
-		Assert.Equal(number + 1 < points.Length ? number + 1 : 1, next.tEndPos.localScale.z);
+		Assert.Equal(number + 1, next.tEndPos.localScale.z);
 
 		Vector3[] start = movers.Select(m => m.transform.position).ToArray();
 		Scenes.Run(1f);
