@@ -49,7 +49,8 @@ public class MyAdMobManager : MonoBehaviour {
 	
 	public static void ShowBanner()
 	{
-		// The first call creates the top banner instead of unhiding it; later calls just unhide.
+		// With no banner, at first or after DestroyBanner, the call creates the top banner instead
+		// of unhiding it; other calls just unhide.
 		if(!fBannerCreated) 
 		{
 			CreateBannerTop();
@@ -70,6 +71,7 @@ public class MyAdMobManager : MonoBehaviour {
 	public static void DestroyBanner()
 	{
         AdMobAndroid.destroyBanner();
+		fBannerCreated = false;
 	}
 	
 	public static void RefreshAD()

@@ -17,7 +17,9 @@ public class OtherTests : SceneTest
 		MyAdMobManager.ShowBanner();
 		MyAdMobManager.CreateBannerTop();
 		MyAdMobManager.RefreshAD();
-		Assert.Equal(new[] { "createBanner TOP_CENTER", "hideBanner False", "refreshAd", "refreshAd" }, AdMobAndroid.calls);
+		MyAdMobManager.DestroyBanner();
+		MyAdMobManager.ShowBanner();
+		Assert.Equal(new[] { "createBanner TOP_CENTER", "hideBanner False", "refreshAd", "refreshAd", "destroyBanner", "createBanner TOP_CENTER" }, AdMobAndroid.calls);
 	}
 
 	[Fact]
