@@ -182,6 +182,7 @@ public class GameFacebook:MonoBehaviour {
 			FacebookAndroid.logout();
 			
 			currentPermissions = null;
+			fLogined = false;
 	}
 	
 	static bool permissionIsValid;

@@ -46,6 +46,9 @@ public class OtherTests : SceneTest
 		GameFacebook.FBLogin();
 		Assert.True(GameFacebook.fLogined);
 		GameFacebook.Logout();
+		GameFacebook.FBLogin();
+		Assert.True(GameFacebook.loggedIn);
+		GameFacebook.Logout();
 		GameFacebook.userListNames = null;
 
 		FacebookAndroid.userCancels = true;
