@@ -460,12 +460,29 @@ public class GameFacebook:MonoBehaviour {
 		string imageFile = "screenshot";
 		string imageFilePath = Application.persistentDataPath + "/" + imageFile;
 		
-		// The file name is relative, so the screenshot is read back from persistentDataPath.
+		// The file name is relative, so the screenshot is read back from persistentDataPath. It is
+		// written at the end of the frame, so the last one is deleted and a coroutine waits for the
+		// new file before reading it.
+		File.Delete(imageFilePath);
 		Application.CaptureScreenshot(imageFile);
 		
+		if(instance == null)
+		{
+			instance = new GameObject("GameFacebook").AddComponent<GameFacebook>();
+			DontDestroyOnLoad(instance.gameObject);
+		}
+		instance.StartCoroutine(PostScreenFile(imageFilePath));
+    }
+
+	static IEnumerator PostScreenFile(string imageFilePath)
+	{
+		while(!File.Exists(imageFilePath))
+		{
+			yield return null;
+		}
 		byte[] screenshot = File.ReadAllBytes(imageFilePath);
         Facebook.instance.postImage(screenshot, "I have updated my Score.\nhttps://play.google.com/store/apps/details?id=com.bus.challenge3d\nhttps://itunes.apple.com/us/app/bus-challenge-3d-free/id735164545?mt=8", OnCompletePostScreen );
-    }
+	}
 
     public static void OnCompletePostScreen(string error, object result)
     {

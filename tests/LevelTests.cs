@@ -399,6 +399,9 @@ public class LevelTests : SceneTest
 		uint posted = 0;
 		Prime31.Facebook.instance.graphRequest("me/scores", (error, result) => posted = (uint)((IDictionary)((IList)((IDictionary)result)["data"])[0])["score"]);
 		Assert.Equal(325250u, posted);
+		Scenes.Social.SendMessage("btnPostScreenClick");
+		Scenes.Run(0.1f);
+		Assert.Equal("Posting screen Success!", label.text);
 
 		FacebookAndroid.logout();
 		FacebookAndroid.userCancels = true;

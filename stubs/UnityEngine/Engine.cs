@@ -1,6 +1,7 @@
 // Stand-in for the engine's player loop and services (UnityEngine): the host calls Engine.Frame
 // once a frame; input, screen, platform and the data folder are plain values that the host sets.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -11,6 +12,7 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Behaviour> behaviours = new List<Behaviour>();
+		internal static readonly List<KeyValuePair<MonoBehaviour, IEnumerator>> routines = new List<KeyValuePair<MonoBehaviour, IEnumerator>>();
 
 		/// <summary>Empties the scene, as loading a new one does.</summary>
 		public static void Reset()
@@ -18,12 +20,14 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToArray()) go.DestroyTree();
 			objects.Clear();
 			behaviours.Clear();
+			routines.Clear();
 			Physics.Reset();
 		}
 
 		/// <summary>
 		/// One frame: Start on behaviours that have not started, then FixedUpdate and a physics
-		/// step, Update and LateUpdate, each on enabled behaviours of active objects.
+		/// step, Update and LateUpdate, each on enabled behaviours of active objects. At the end of
+		/// the frame the screenshots asked for are written and coroutines resume.
 		/// </summary>
 		public static void Frame(float deltaTime)
 		{
@@ -40,6 +44,9 @@ namespace UnityEngine
 			Physics.Step(deltaTime);
 			foreach (Behaviour b in Live()) if (b.started) Call(b, "Update");
 			foreach (Behaviour b in Live()) if (b.started) Call(b, "LateUpdate");
+			Application.WriteScreenshots();
+			foreach (KeyValuePair<MonoBehaviour, IEnumerator> r in routines.ToArray())
+				if (r.Key.destroyed || !r.Value.MoveNext()) routines.Remove(r);
 		}
 
 		static List<Behaviour> Live()
@@ -75,11 +82,21 @@ namespace UnityEngine
 		public static void LoadLevel(string name) { loadedLevelName = name; }
 		public static void OpenURL(string url) { openedURL = url; }
 
-		/// <summary>A relative name lands in persistentDataPath; there is no renderer, so the file is blank.</summary>
-		public static void CaptureScreenshot(string filename)
+		static readonly List<string> screenshots = new List<string>();
+
+		/// <summary>
+		/// Written at the end of the frame, as the engine does. A relative name lands in
+		/// persistentDataPath; there is no renderer, so the file is blank.
+		/// </summary>
+		public static void CaptureScreenshot(string filename) { screenshots.Add(filename); }
+
+		internal static void WriteScreenshots()
 		{
-			Directory.CreateDirectory(persistentDataPath);
-			File.WriteAllBytes(Path.Combine(persistentDataPath, filename), new byte[0]);
+			foreach (string filename in screenshots) {
+				Directory.CreateDirectory(persistentDataPath);
+				File.WriteAllBytes(Path.Combine(persistentDataPath, filename), new byte[0]);
+			}
+			screenshots.Clear();
 		}
 	}
 

@@ -2,6 +2,7 @@
 // MonoBehaviour and Transform. Objects made with new GameObject or Instantiate live in one scene
 // that the frame loop in Engine.cs runs; prefabs read by Resources stay out of it.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -43,6 +44,9 @@ namespace UnityEngine
 					if (c is T) found.Add(c as T);
 			return found.ToArray();
 		}
+
+		/// <summary>No level is loaded here, so there is nothing to keep the object through.</summary>
+		public static void DontDestroyOnLoad(Object target) { }
 
 		/// <summary>Destroys a game object with its children, at once.</summary>
 		public static void Destroy(Object obj)
@@ -215,5 +219,12 @@ namespace UnityEngine
 		internal bool started;
 	}
 
-	public class MonoBehaviour : Behaviour { }
+	public class MonoBehaviour : Behaviour
+	{
+		/// <summary>Runs the routine to its first yield; the frame loop resumes it at the end of each frame.</summary>
+		public void StartCoroutine(IEnumerator routine)
+		{
+			if (routine.MoveNext()) Engine.routines.Add(new KeyValuePair<MonoBehaviour, IEnumerator>(this, routine));
+		}
+	}
 }
