@@ -44,6 +44,7 @@ public class MyAdMobManager : MonoBehaviour {
 	
 	public static void CreateBannerBottom()
 	{
+		fBannerCreated = true;
         AdMobAndroid.createBanner("ca-app-pub-0000000000000000/0000000001", AdMobAndroidAd.BANNER, AdMobAdPlacement.BOTTOM_CENTER);
 	}
 	
