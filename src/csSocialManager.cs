@@ -19,6 +19,7 @@ public class csSocialManager : MonoBehaviour
     private bool fButtonProcess;
     private bool fGButtonProcess;
     private float processingTime;
+    private float gProcessingTime;
     private string ButtonState = string.Empty;
     /// <summary>
     /// All buttons start disabled and stay so until the record view is reached in Update.
@@ -88,8 +89,8 @@ public class csSocialManager : MonoBehaviour
                 }
                 else
                 {
-                    // processingTime is shared by the Facebook and Google polls, since each click
-                    // resets it to zero.
+                    // The Facebook poll has its own countdown, so a Google request pending at the
+                    // same time neither speeds it up nor resets it.
                     this.processingTime += Time.deltaTime;
                     if (this.processingTime >= ConstValue.SocialMaxTime)
                     {
@@ -134,11 +135,11 @@ public class csSocialManager : MonoBehaviour
                 }
                 else
                 {
-                    this.processingTime += Time.deltaTime;
-                    if (this.processingTime >= ConstValue.SocialMaxTime)
+                    this.gProcessingTime += Time.deltaTime;
+                    if (this.gProcessingTime >= ConstValue.SocialMaxTime)
                     {
                         this.fGButtonProcess = false;
-                        this.processingTime = 0f;
+                        this.gProcessingTime = 0f;
                         GLeaderboard.fProcessing = false;
                         GLeaderboard.fProcessSuccess = false;
                         this.lblSocialResult.text = "Try again!";
@@ -147,7 +148,7 @@ public class csSocialManager : MonoBehaviour
                     }
                     else
                     {
-                        int num2 = (int)(ConstValue.SocialMaxTime - this.processingTime);
+                        int num2 = (int)(ConstValue.SocialMaxTime - this.gProcessingTime);
                         this.lblSocialResult.text = num2.ToString();
                         this.lblSocialResult.alpha = 1f;
                     }
@@ -265,7 +266,7 @@ public class csSocialManager : MonoBehaviour
             return;
         }
         this.fGButtonProcess = true;
-        this.processingTime = 0f;
+        this.gProcessingTime = 0f;
         this.ButtonState = "Submitting to Google Leaderboard ";
         // Licence times 100000 plus level score, e.g. licence 2 and level score 1234 give 201234.
         int value = this.gValue.UserData.Licence * 100000 + (int)this.gValue.LevelScore;
