@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 [System.Serializable]
@@ -14,7 +15,7 @@ public class SaveStructure : ISerializable
     
     /// <summary>
     /// Player data stored as encoded strings; each numeric value goes through ToString before
-    /// encoding.
+    /// encoding, floats in the invariant format so a save reads the same under any locale.
     /// </summary>
     [System.Serializable]
     public class GameItems : ISerializable
@@ -64,10 +65,10 @@ public class SaveStructure : ISerializable
             myData = new csEncodedData(userdata.Password, string.Empty);
             DataSuffix = myData.GetEncodedData();
             
-            myData = new csEncodedData(userdata.Score.ToString(), string.Empty);
+            myData = new csEncodedData(userdata.Score.ToString(CultureInfo.InvariantCulture), string.Empty);
             Data1 = myData.GetEncodedData();
             
-            myData = new csEncodedData(userdata.Health.ToString(), string.Empty);
+            myData = new csEncodedData(userdata.Health.ToString(CultureInfo.InvariantCulture), string.Empty);
             Data2 = myData.GetEncodedData();
             
             // Packs five small values in base 20, so each must stay within 0..19. Example:
@@ -82,13 +83,13 @@ public class SaveStructure : ISerializable
             myData = new csEncodedData(lastdata.ToString(), string.Empty);
             Data3 = myData.GetEncodedData();
             
-            myData = new csEncodedData(userdata.RemainScore.ToString(), string.Empty);
+            myData = new csEncodedData(userdata.RemainScore.ToString(CultureInfo.InvariantCulture), string.Empty);
             Data4 = myData.GetEncodedData();
             
-            myData = new csEncodedData(userdata.CurrentScore.ToString(), string.Empty);
+            myData = new csEncodedData(userdata.CurrentScore.ToString(CultureInfo.InvariantCulture), string.Empty);
             Data5 = myData.GetEncodedData();
             
-            myData = new csEncodedData(userdata.LastUpdateScore.ToString(), string.Empty);
+            myData = new csEncodedData(userdata.LastUpdateScore.ToString(CultureInfo.InvariantCulture), string.Empty);
             Data6 = myData.GetEncodedData();
             
             // Same base-20 packing for four values, RemainBlackMarks being the highest digit.
@@ -131,7 +132,8 @@ public class SaveStructure : ISerializable
         }
         
         /// <summary>
-        /// Reverses the encoding. Any field that fails to parse becomes 0 instead of throwing.
+        /// Reverses the encoding. A float is read in the invariant format, or else in the device's
+        /// own, as older saves wrote it. Any field that fails to parse becomes 0 instead of throwing.
         /// </summary>
         public csUserData GetUserData()
         {
@@ -147,7 +149,7 @@ public class SaveStructure : ISerializable
             myData = new csEncodedData(string.Empty, Data1);
             string tempstr = myData.GetOriginData();
             float fresult = 0f;
-            if(!float.TryParse(tempstr, out fresult))
+            if(!float.TryParse(tempstr, NumberStyles.Float, CultureInfo.InvariantCulture, out fresult) && !float.TryParse(tempstr, out fresult))
             {
                 fresult = 0f;
             }
@@ -157,7 +159,7 @@ public class SaveStructure : ISerializable
             myData = new csEncodedData(string.Empty, Data2);
             tempstr = myData.GetOriginData();
             fresult = 0f;
-            if(!float.TryParse(tempstr, out fresult))
+            if(!float.TryParse(tempstr, NumberStyles.Float, CultureInfo.InvariantCulture, out fresult) && !float.TryParse(tempstr, out fresult))
             {
                 fresult = 0f;
             }
@@ -187,7 +189,7 @@ public class SaveStructure : ISerializable
             myData = new csEncodedData(string.Empty, Data4);
             tempstr = myData.GetOriginData();
             fresult = 0f;
-            if(!float.TryParse(tempstr, out fresult))
+            if(!float.TryParse(tempstr, NumberStyles.Float, CultureInfo.InvariantCulture, out fresult) && !float.TryParse(tempstr, out fresult))
             {
                 fresult = 0f;
             }
@@ -196,7 +198,7 @@ public class SaveStructure : ISerializable
             myData = new csEncodedData(string.Empty, Data5);
             tempstr = myData.GetOriginData();
             fresult = 0f;
-            if(!float.TryParse(tempstr, out fresult))
+            if(!float.TryParse(tempstr, NumberStyles.Float, CultureInfo.InvariantCulture, out fresult) && !float.TryParse(tempstr, out fresult))
             {
                 fresult = 0f;
             }
@@ -205,7 +207,7 @@ public class SaveStructure : ISerializable
             myData = new csEncodedData(string.Empty, Data6);
             tempstr = myData.GetOriginData();
             fresult = 0f;
-            if(!float.TryParse(tempstr, out fresult))
+            if(!float.TryParse(tempstr, NumberStyles.Float, CultureInfo.InvariantCulture, out fresult) && !float.TryParse(tempstr, out fresult))
             {
                 fresult = 0f;
             }
