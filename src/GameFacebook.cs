@@ -254,6 +254,7 @@ public class GameFacebook:MonoBehaviour {
 	
 	public static void SaveScore(uint score)
 	{
+		fProcessing = true;
 		
 		bool valid = FacebookAndroid.isSessionValid();
 		
