@@ -142,10 +142,26 @@ public class OtherTests : SceneTest
 		Scenes.Run(Scenes.Step);
 		Assert.NotEqual(Vector3.zero, car.tTempPos.localPosition);
 		float first = car.curSpeed_s;
+		Assert.True(first < 40 / 3.6f);
 		Scenes.Run(2f);
 		Assert.True(car.curSpeed_s < first / 2);
 		Assert.InRange(car.transform.position.z, 152f, 166f);
 		Assert.Equal(0, bus.GetComponent<csGlobal>().UserData.BlackMarks);
+	}
+
+	[Fact]
+	public void AVariantVehicleSlowsTowardASlowerPoint()
+	{
+		csVehicleMove[] movers = StartTheVariant();
+		foreach (csVehicleMove m in movers) m.transform.position = new Vector3(0, 0, -3000);
+		csVehicleMove car = movers.First(m => m.VehicleName == "BackCar");
+		car.transform.position = new Vector3(0, 0, -1500);
+		car.transform.eulerAngles = Vector3.zero;
+		car.tEndPos.localPosition = new Vector3(0, 20, -1470);
+		car.tEndPos.localScale = new Vector3(40, 1, 0);
+		car.vecEndPos = new Vector3(0, 0, -1470);
+		Scenes.Run(1f);
+		Assert.InRange(car.curSpeed_s, 20 / 3.6f, 40 / 3.6f - 1f);
 	}
 
 	[Fact]
