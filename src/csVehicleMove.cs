@@ -214,7 +214,7 @@ public class csVehicleMove : MonoBehaviour {
 
             tempD = GetDistance(transform.position, hitpoint);
             // Beyond 15 units the vehicle aims at a point 15 units short of the obstacle and
-            // adopts its speed (stored in y). If EndPos is nearer than that point, it keeps
+            // adopts its speed in km/h (stored in y). If EndPos is nearer than that point, it keeps
             // following EndPos.
             if (tempD > (15f))
             {
@@ -233,11 +233,11 @@ public class csVehicleMove : MonoBehaviour {
                     tempPos = tCollCPos.position + (tCollCPos.forward * (float)(tempD - (15)));
                     if (collobj.tag == "MainBus")
                     {
-                        tempPos.y = collobj.GetComponent<csGlobal>().curSpeed_s;
+                        tempPos.y = GetHourSpeed(collobj.GetComponent<csGlobal>().curSpeed_s);
                     }
                     else
                     {
-                        tempPos.y = collobj.GetComponent<csVehicleMove>().curSpeed_s;
+                        tempPos.y = GetHourSpeed(collobj.GetComponent<csVehicleMove>().curSpeed_s);
                     }
                 }
             }

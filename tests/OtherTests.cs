@@ -150,6 +150,24 @@ public class OtherTests : SceneTest
 	}
 
 	[Fact]
+	public void AVariantVehicleBehindAnotherAtItsOwnPaceKeepsThatPace()
+	{
+		csVehicleMove[] movers = StartTheVariant();
+		foreach (csVehicleMove m in movers) m.transform.position = new Vector3(0, 0, -3000);
+		csVehicleMove[] cars = movers.Where(m => m.VehicleName == "BackCar").Take(2).ToArray();
+		for (int i = 0; i < 2; i++) {
+			cars[i].transform.position = new Vector3(0, 0, -1500 + 30 * i);
+			cars[i].transform.eulerAngles = Vector3.zero;
+			cars[i].tEndPos.localPosition = new Vector3(0, 36, -1200);
+			cars[i].tEndPos.localScale = new Vector3(36, 1, 0);
+			cars[i].vecEndPos = new Vector3(0, 0, -1200);
+		}
+		Scenes.Run(1f);
+		Assert.NotEqual(Vector3.zero, cars[0].tTempPos.localPosition);
+		Assert.InRange(cars[0].curSpeed_s, 9.5f, 10.5f);
+	}
+
+	[Fact]
 	public void AVariantVehicleSlowsTowardASlowerPoint()
 	{
 		csVehicleMove[] movers = StartTheVariant();
