@@ -182,7 +182,7 @@ public class csTempBackBusMove : MonoBehaviour
         if (vehicleGO.tag == "BackCar")
         {
             // Past the last waypoint the vehicle jumps back to waypoint 0 and heads for waypoint
-            // 1; the speed from waypoint 0's height is converted by GetSecondSpeed.
+            // 1; waypoint 0's height is its speed in km/h, as on spawn.
             if (num >= this.CarPosList.Count)
             {
                 float y = ((GameObject)this.CarPosList[0]).transform.position.y;
@@ -190,7 +190,7 @@ public class csTempBackBusMove : MonoBehaviour
                 vehicleGO.transform.eulerAngles = new Vector3(0f, ((GameObject)this.CarPosList[0]).transform.eulerAngles.y, 0f);
                 transform.localPosition = ((GameObject)this.CarPosList[1]).transform.position;
                 transform.localEulerAngles = ((GameObject)this.CarPosList[1]).transform.eulerAngles;
-                transform.localScale = new Vector3(this.GetSecondSpeed(y), ((GameObject)this.CarPosList[1]).transform.localScale.y, ((GameObject)this.CarPosList[1]).transform.localScale.z);
+                transform.localScale = new Vector3(y, ((GameObject)this.CarPosList[1]).transform.localScale.y, ((GameObject)this.CarPosList[1]).transform.localScale.z);
                 return;
             }
             // Otherwise the speed in scale x is kept while the target moves to the next waypoint.
@@ -208,7 +208,7 @@ public class csTempBackBusMove : MonoBehaviour
                 vehicleGO.transform.eulerAngles = new Vector3(0f, ((GameObject)this.BusPosList[0]).transform.eulerAngles.y, 0f);
                 transform.localPosition = ((GameObject)this.BusPosList[1]).transform.position;
                 transform.localEulerAngles = ((GameObject)this.BusPosList[1]).transform.eulerAngles;
-                transform.localScale = new Vector3(this.GetSecondSpeed(y2), ((GameObject)this.BusPosList[1]).transform.localScale.y, ((GameObject)this.BusPosList[1]).transform.localScale.z);
+                transform.localScale = new Vector3(y2, ((GameObject)this.BusPosList[1]).transform.localScale.y, ((GameObject)this.BusPosList[1]).transform.localScale.z);
                 return;
             }
             float x2 = transform.localScale.x;

@@ -231,9 +231,8 @@ public class csVehicleManager1 : MonoBehaviour {
                 vehicleGO.transform.eulerAngles = new Vector3(0f, ((GameObject)CarPosList[0]).transform.eulerAngles.y, 0f);
                 tEndPosT.localPosition = ((GameObject)CarPosList[1]).transform.position;
                 tEndPosT.localEulerAngles = ((GameObject)CarPosList[1]).transform.eulerAngles;
-                // On wrap-around waypoint 0's Y is read as km/h and converted, so the stored speed
-                // here is 1/3.6 of the value used on spawn.
-                tEndPosT.localScale = new Vector3(GetSecondSpeed(yAxis), ((GameObject)CarPosList[1]).transform.localScale.y, ((GameObject)CarPosList[1]).transform.localScale.z);
+                // On wrap-around waypoint 0's Y is stored as the speed in km/h, as on spawn.
+                tEndPosT.localScale = new Vector3(yAxis, ((GameObject)CarPosList[1]).transform.localScale.y, ((GameObject)CarPosList[1]).transform.localScale.z);
             }
             else
             {
@@ -253,7 +252,7 @@ public class csVehicleManager1 : MonoBehaviour {
                 vehicleGO.transform.eulerAngles = new Vector3(0f, ((GameObject)BusPosList[0]).transform.eulerAngles.y, 0f);
                 tEndPosT.localPosition = ((GameObject)BusPosList[1]).transform.position;
                 tEndPosT.localEulerAngles = ((GameObject)BusPosList[1]).transform.eulerAngles;
-                tEndPosT.localScale = new Vector3(GetSecondSpeed(yAxis), ((GameObject)BusPosList[1]).transform.localScale.y, ((GameObject)BusPosList[1]).transform.localScale.z);
+                tEndPosT.localScale = new Vector3(yAxis, ((GameObject)BusPosList[1]).transform.localScale.y, ((GameObject)BusPosList[1]).transform.localScale.z);
             }
             else
             {

@@ -123,6 +123,7 @@ public class OtherTests : SceneTest
 		car.MoveNext();
 		Assert.Equal(new Vector3(points[0].transform.position.x, 0, points[0].transform.position.z), car.transform.position);
 		Assert.Equal(points[1].transform.position, car.tEndPos.localPosition);
+		Assert.Equal(points[0].transform.position.y, car.tEndPos.localScale.x);
 	}
 
 	[Fact]
