@@ -13,7 +13,7 @@ public class test : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Both axes end up scaled by 2: horizontal is multiplied twice, giving 4.
-		transform.Translate(new Vector3(Input.GetAxis("Horizontal")*2.0f, 0f, Input.GetAxis("Vertical"))*2.0f);
+		// Both axes are scaled by 2.
+		transform.Translate(new Vector3(Input.GetAxis("Horizontal")*2.0f, 0f, Input.GetAxis("Vertical")*2.0f));
 	}
 }

@@ -190,7 +190,7 @@ public class OtherTests : SceneTest
 		Input.axes["Horizontal"] = 1f;
 		Input.axes["Vertical"] = 0.5f;
 		Scenes.Run(Scenes.Step * 2);
-		Assert.Equal(new Vector3(8, 0, 2), go.transform.position);
+		Assert.Equal(new Vector3(4, 0, 2), go.transform.position);
 	}
 
 	[Fact]
