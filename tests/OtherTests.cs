@@ -128,6 +128,7 @@ public class OtherTests : SceneTest
 		car.MoveNext();
 		Assert.Equal(new Vector3(points[0].transform.position.x, 0, points[0].transform.position.z), car.transform.position);
 		Assert.Equal(points[1].transform.position, car.tEndPos.localPosition);
+		Assert.Equal(points[0].transform.position.y, car.tEndPos.localScale.x);
 	}
 
 	[Fact]
@@ -147,10 +148,44 @@ public class OtherTests : SceneTest
 		Scenes.Run(Scenes.Step);
 		Assert.NotEqual(Vector3.zero, car.tTempPos.localPosition);
 		float first = car.curSpeed_s;
+		Assert.True(first < 40 / 3.6f);
 		Scenes.Run(2f);
 		Assert.True(car.curSpeed_s < first / 2);
 		Assert.InRange(car.transform.position.z, 152f, 166f);
 		Assert.Equal(0, bus.GetComponent<csGlobal>().UserData.BlackMarks);
+	}
+
+	[Fact]
+	public void AVariantVehicleBehindAnotherAtItsOwnPaceKeepsThatPace()
+	{
+		csVehicleMove[] movers = StartTheVariant();
+		foreach (csVehicleMove m in movers) m.transform.position = new Vector3(0, 0, -3000);
+		csVehicleMove[] cars = movers.Where(m => m.VehicleName == "BackCar").Take(2).ToArray();
+		for (int i = 0; i < 2; i++) {
+			cars[i].transform.position = new Vector3(0, 0, -1500 + 30 * i);
+			cars[i].transform.eulerAngles = Vector3.zero;
+			cars[i].tEndPos.localPosition = new Vector3(0, 36, -1200);
+			cars[i].tEndPos.localScale = new Vector3(36, 1, 0);
+			cars[i].vecEndPos = new Vector3(0, 0, -1200);
+		}
+		Scenes.Run(1f);
+		Assert.NotEqual(Vector3.zero, cars[0].tTempPos.localPosition);
+		Assert.InRange(cars[0].curSpeed_s, 9.5f, 10.5f);
+	}
+
+	[Fact]
+	public void AVariantVehicleSlowsTowardASlowerPoint()
+	{
+		csVehicleMove[] movers = StartTheVariant();
+		foreach (csVehicleMove m in movers) m.transform.position = new Vector3(0, 0, -3000);
+		csVehicleMove car = movers.First(m => m.VehicleName == "BackCar");
+		car.transform.position = new Vector3(0, 0, -1500);
+		car.transform.eulerAngles = Vector3.zero;
+		car.tEndPos.localPosition = new Vector3(0, 20, -1470);
+		car.tEndPos.localScale = new Vector3(40, 1, 0);
+		car.vecEndPos = new Vector3(0, 0, -1470);
+		Scenes.Run(1f);
+		Assert.InRange(car.curSpeed_s, 20 / 3.6f, 40 / 3.6f - 1f);
 	}
 
 	[Fact]
@@ -160,7 +195,7 @@ public class OtherTests : SceneTest
 		Input.axes["Horizontal"] = 1f;
 		Input.axes["Vertical"] = 0.5f;
 		Scenes.Run(Scenes.Step * 2);
-		Assert.Equal(new Vector3(8, 0, 2), go.transform.position);
+		Assert.Equal(new Vector3(4, 0, 2), go.transform.position);
 	}
 
 	[Fact]
