@@ -567,6 +567,8 @@ public class csMapManager : MonoBehaviour {
 	{
 		Vector3 cameraPos = new Vector3(0, 0, 0);
 		int curMapNum = GetCurMapNumber(gameObject.transform.position);
+		// Outside every tile the camera stays over the last tile the bus was on.
+		if (curMapNum == -1) curMapNum = prevMapNum;
 		if (curMapNum == 0)
 		{
 			cameraPos = ((CParkMapInfo)mapList[0]).GetRecordCameraPos();

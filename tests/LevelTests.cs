@@ -351,6 +351,17 @@ public class LevelTests : SceneTest
 	}
 
 	[Fact]
+	public void TheReplayCameraStaysOverTheLastTileWhenTheBusLeavesEveryTile()
+	{
+		csGlobal g = Start();
+		Place(g, new Vector3(-5000, 0, -5000), 0);
+		Scenes.Run(Scenes.Step * 5);
+		Scenes.Board.SendMessage("btnKeyClicked");
+		Scenes.Run(g.mainbusRecordArray.Count * Scenes.Step);
+		Assert.Equal(((CParkMapInfo)Tiles(g)[0]).GetRecordCameraPos(), GameObject.FindGameObjectsWithTag("CustomCamera")[0].transform.position);
+	}
+
+	[Fact]
 	public void TheDashboardBarsFollowTheLevel()
 	{
 		csGlobal g = Start();
