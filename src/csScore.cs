@@ -129,10 +129,11 @@ public class csScore : MonoBehaviour {
 			bool fGrounded = false;
 			fGrounded = gValue.groundedFL || gValue.groundedFR || gValue.groundedBL || gValue.groundedBR;
 			// The flag is inverted, so it is true when no wheel touches the ground; while
-			// airborne, a roll beyond 45 degrees ends in zero health.
+			// airborne, a roll beyond 45 degrees either way (the angle reads 0 to 360) ends in
+			// zero health.
 			fGrounded = !fGrounded;
 			if( fGrounded ) {
-				if( Mathf.Abs(transform.eulerAngles.z) > 45.0f ) {
+				if( transform.eulerAngles.z > 45.0f && transform.eulerAngles.z < 315.0f ) {
 					gValue.UserData.Health=0;
 					goBonousMark.SetActive(false);
 					fBonousEnable=false;

@@ -211,6 +211,13 @@ public class LevelTests : SceneTest
 		Assert.False(g.gScore.goBonousMark.activeSelf);
 		Assert.True(g.gBlood.BloodAlpha > 0f);
 
+		// Airborne with a slight roll to the left is no roll-over.
+		g.transform.position = g.transform.position + new Vector3(0, 3, 0);
+		g.transform.eulerAngles = new Vector3(0, 0, -5);
+		Scenes.Run(0.2f);
+		Assert.False(g.groundedFL);
+		Assert.True(g.UserData.Health > 0f);
+
 		g.transform.position = g.transform.position + new Vector3(0, 3, 0);
 		g.transform.eulerAngles = new Vector3(0, 0, 60);
 		Scenes.Run(5f);
