@@ -219,10 +219,10 @@ public class csBoardNGI : MonoBehaviour {
 				spriteBLMT.SetActive(true);
 				spriteBRMT.SetActive(true);
 				spriteRTMT.SetActive(true);
-				spriteForward.gameObject.SetActive(true);
-				spriteForward1.gameObject.SetActive(true);
-				spriteBack.gameObject.SetActive(true);
-				spriteBack1.gameObject.SetActive(true);
+				spriteForward.gameObject.SetActive(gValue.fIsForward);
+				spriteForward1.gameObject.SetActive(gValue.fIsForward);
+				spriteBack.gameObject.SetActive(!gValue.fIsForward);
+				spriteBack1.gameObject.SetActive(!gValue.fIsForward);
 				spriteRoadingTimeTe.gameObject.SetActive(true);
 				spriteRoadingTime.gameObject.SetActive(true);
 				spriteParkingTimeTe.gameObject.SetActive(true);

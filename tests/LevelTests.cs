@@ -355,6 +355,13 @@ public class LevelTests : SceneTest
 		Scenes.Run(Scenes.Step);
 		Assert.Equal(recorded[0], g.transform.position);
 		Assert.False(g.gScore.fStopScore);
+
+		// Once the record view ends the gauges come back, driving forward shows only forward.
+		g.fRecordView = false;
+		Scenes.Run(Scenes.Step);
+		Assert.True(Scenes.Board.transform.FindChild("spriteAccel").gameObject.activeSelf);
+		Assert.Equal(new[] { true, true, false, false }, new[] { "spriteDirectionBarF", "spriteForward", "spriteDirectionBarB", "spriteBack" }
+			.Select(n => Scenes.Board.transform.FindChild(n).gameObject.activeSelf).ToArray());
 	}
 
 	[Fact]
