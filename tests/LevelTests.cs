@@ -108,7 +108,10 @@ public class LevelTests : SceneTest
 		g.gVehicleManager.MoveNext(follower, 0, 30 / 3.6f, 0);
 		follower.transform.eulerAngles = Vector3.zero;
 		Place(g, new Vector3(3, 0, 180), 0);
-		Scenes.Run(6f);
+		Scenes.Run(0.2f);
+		// While it closes in, it aims 15 m short of the bus.
+		Assert.Equal(g.transform.position.z - 15f, follower.transform.FindChild("TempPos").localPosition.z, 1);
+		Scenes.Run(5.8f);
 		float gap = g.transform.position.z - follower.transform.position.z;
 		Assert.InRange(gap, 15f, 25f);
 		Assert.Equal(0, g.UserData.BlackMarks);
