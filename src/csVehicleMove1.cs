@@ -414,7 +414,7 @@ public class csVehicleMove1 : MonoBehaviour {
 		return result;
 		
 	}
-	public float GetRPM_s(float radius, float v_s)  {return v_s * 60f/2f * Mathf.PI * radius;}
+	public float GetRPM_s(float radius, float v_s)  {return v_s * 60f/(2f * Mathf.PI * radius);}
 	/// <summary>
 	/// 3.6 converts between m/s and km/h: 10 m/s is 36 km/h.
 	/// </summary>
