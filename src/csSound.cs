@@ -49,6 +49,7 @@ public class csSound : MonoBehaviour
                 if (this.gValue.curSpeed_s > 0.1f)
                 {
                     this.SndCtlBrake.Play();
+                    this.SndCtlEngine.Stop();
                 }
                 else
                 {
@@ -56,8 +57,6 @@ public class csSound : MonoBehaviour
                     this.SndCtlEngine.Play();
                 }
                 this.SndCtlAcceler.Stop();
-                // This also fades the engine started just above in the same branch.
-                this.SndCtlEngine.Stop();
                 return;
             }
             if (this.gValue.curSpeed_s > 0f)
