@@ -292,7 +292,7 @@ public class csScore : MonoBehaviour {
 					prevToTargetDist = 0;
 					return;
 				}
-				prevToTargetDist = GetDistance(this.transform.position, (Vector3)TargetCosList[curTargetNum] );
+				TargetCosT = prevToTargetDist = GetDistance(this.transform.position, (Vector3)TargetCosList[curTargetNum] );
     		}
 			// Moving away by more than 0.1 per frame marks the bus as heading the wrong way, and
 			// then road wheel scores decrease through upstep.
@@ -397,7 +397,7 @@ public class csScore : MonoBehaviour {
 					prevToTargetDist = 0;
 					return;
 				}
-				prevToTargetDist = GetDistance(this.transform.position, (Vector3)TargetCosList[curTargetNum] );
+				TargetCosT = prevToTargetDist = GetDistance(this.transform.position, (Vector3)TargetCosList[curTargetNum] );
     		}
 			if( TargetCosT > prevToTargetDist+0.1f) {
 				VehicleDirect = false;
