@@ -251,7 +251,7 @@ public class csScore : MonoBehaviour {
 		}
 		
 		/// 보너스
-		if( !fBonousEnable ) return;
+		if( !fBonousEnable ) { Destroy(goCalc); return; }
 		if( fParking && gValue.ParkingTime <= gValue.constLevelParkingLimitTime[gValue.GameLevel] ) { // 시간내 마치고 완전히 주차함...
 			// trCalc is at the origin, so this is the body's distance from the bay centre on the
 			// XZ plane.
@@ -273,7 +273,7 @@ public class csScore : MonoBehaviour {
 		if( gValue.UserData.BusType==2) {
 			gValue.ParkBonousScore= gValue.ParkBonousScore + gValue.ParkBonousScore * gValue.constBusWeight*gValue.UserData.BusType;
 		}
-		
+		Destroy(goCalc);
 	}
 	
 	// 도로 주행 점수 계산....
