@@ -296,6 +296,10 @@ public class CParkMapInfo
 
         if (parkset) Object.Destroy(parkset);
         parkset = null;
+
+        for (int i = 0; i < ParkBusArray.Count; i++)
+            if (((GameObject)ParkBusArray[i])) Object.Destroy(((GameObject)ParkBusArray[i]));
+        ParkBusArray.Clear();
     }
 
     /// <summary>
