@@ -163,17 +163,16 @@ public class csHandleController : MonoBehaviour
                                 }
                             }
                         }
+                    }
 
-                        // The release check runs for any touch outside the centre dead zone, so a
-                        // finger that ends inside the dead zone does not clear HandleId here; the
-                        // touchCount of zero case clears it.
-                        if (TouchAdjustMent.phase == TouchPhase.Ended ||
-                            TouchAdjustMent.phase == TouchPhase.Canceled)
+                    // The release check runs for every touch, so a finger that ends inside the
+                    // centre dead zone clears HandleId too.
+                    if (TouchAdjustMent.phase == TouchPhase.Ended ||
+                        TouchAdjustMent.phase == TouchPhase.Canceled)
+                    {
+                        if (gValue.HandleId == TouchAdjustMent.fingerId)
                         {
-                            if (gValue.HandleId == TouchAdjustMent.fingerId)
-                            {
-                                gValue.HandleId = -1;
-                            }
+                            gValue.HandleId = -1;
                         }
                     }
                 }
