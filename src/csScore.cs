@@ -129,10 +129,11 @@ public class csScore : MonoBehaviour {
 			bool fGrounded = false;
 			fGrounded = gValue.groundedFL || gValue.groundedFR || gValue.groundedBL || gValue.groundedBR;
 			// The flag is inverted, so it is true when no wheel touches the ground; while
-			// airborne, a roll beyond 45 degrees ends in zero health.
+			// airborne, a roll beyond 45 degrees either way (the angle reads 0 to 360) ends in
+			// zero health.
 			fGrounded = !fGrounded;
 			if( fGrounded ) {
-				if( Mathf.Abs(transform.eulerAngles.z) > 45.0f ) {
+				if( transform.eulerAngles.z > 45.0f && transform.eulerAngles.z < 315.0f ) {
 					gValue.UserData.Health=0;
 					goBonousMark.SetActive(false);
 					fBonousEnable=false;
@@ -250,7 +251,7 @@ public class csScore : MonoBehaviour {
 		}
 		
 		/// 보너스
-		if( !fBonousEnable ) return;
+		if( !fBonousEnable ) { Destroy(goCalc); return; }
 		if( fParking && gValue.ParkingTime <= gValue.constLevelParkingLimitTime[gValue.GameLevel] ) { // 시간내 마치고 완전히 주차함...
 			// trCalc is at the origin, so this is the body's distance from the bay centre on the
 			// XZ plane.
@@ -272,7 +273,7 @@ public class csScore : MonoBehaviour {
 		if( gValue.UserData.BusType==2) {
 			gValue.ParkBonousScore= gValue.ParkBonousScore + gValue.ParkBonousScore * gValue.constBusWeight*gValue.UserData.BusType;
 		}
-		
+		Destroy(goCalc);
 	}
 	
 	// 도로 주행 점수 계산....
@@ -291,7 +292,7 @@ public class csScore : MonoBehaviour {
 					prevToTargetDist = 0;
 					return;
 				}
-				prevToTargetDist = GetDistance(this.transform.position, (Vector3)TargetCosList[curTargetNum] );
+				TargetCosT = prevToTargetDist = GetDistance(this.transform.position, (Vector3)TargetCosList[curTargetNum] );
     		}
 			// Moving away by more than 0.1 per frame marks the bus as heading the wrong way, and
 			// then road wheel scores decrease through upstep.
@@ -396,7 +397,7 @@ public class csScore : MonoBehaviour {
 					prevToTargetDist = 0;
 					return;
 				}
-				prevToTargetDist = GetDistance(this.transform.position, (Vector3)TargetCosList[curTargetNum] );
+				TargetCosT = prevToTargetDist = GetDistance(this.transform.position, (Vector3)TargetCosList[curTargetNum] );
     		}
 			if( TargetCosT > prevToTargetDist+0.1f) {
 				VehicleDirect = false;

@@ -108,7 +108,10 @@ public class LevelTests : SceneTest
 		g.gVehicleManager.MoveNext(follower, 0, 30 / 3.6f, 0);
 		follower.transform.eulerAngles = Vector3.zero;
 		Place(g, new Vector3(3, 0, 180), 0);
-		Scenes.Run(6f);
+		Scenes.Run(0.2f);
+		// While it closes in, it aims 15 m short of the bus.
+		Assert.Equal(g.transform.position.z - 15f, follower.transform.FindChild("TempPos").localPosition.z, 1);
+		Scenes.Run(5.8f);
 		float gap = g.transform.position.z - follower.transform.position.z;
 		Assert.InRange(gap, 15f, 25f);
 		Assert.Equal(0, g.UserData.BlackMarks);
@@ -210,6 +213,13 @@ public class LevelTests : SceneTest
 		Assert.False(g.gScore.fBonousEnable);
 		Assert.False(g.gScore.goBonousMark.activeSelf);
 		Assert.True(g.gBlood.BloodAlpha > 0f);
+
+		// Airborne with a slight roll to the left is no roll-over.
+		g.transform.position = g.transform.position + new Vector3(0, 3, 0);
+		g.transform.eulerAngles = new Vector3(0, 0, -5);
+		Scenes.Run(0.2f);
+		Assert.False(g.groundedFL);
+		Assert.True(g.UserData.Health > 0f);
 
 		g.transform.position = g.transform.position + new Vector3(0, 3, 0);
 		g.transform.eulerAngles = new Vector3(0, 0, 60);
@@ -348,6 +358,24 @@ public class LevelTests : SceneTest
 		Scenes.Run(Scenes.Step);
 		Assert.Equal(recorded[0], g.transform.position);
 		Assert.False(g.gScore.fStopScore);
+
+		// Once the record view ends the gauges come back, driving forward shows only forward.
+		g.fRecordView = false;
+		Scenes.Run(Scenes.Step);
+		Assert.True(Scenes.Board.transform.FindChild("spriteAccel").gameObject.activeSelf);
+		Assert.Equal(new[] { true, true, false, false }, new[] { "spriteDirectionBarF", "spriteForward", "spriteDirectionBarB", "spriteBack" }
+			.Select(n => Scenes.Board.transform.FindChild(n).gameObject.activeSelf).ToArray());
+	}
+
+	[Fact]
+	public void TheReplayCameraStaysOverTheLastTileWhenTheBusLeavesEveryTile()
+	{
+		csGlobal g = Start();
+		Place(g, new Vector3(-5000, 0, -5000), 0);
+		Scenes.Run(Scenes.Step * 5);
+		Scenes.Board.SendMessage("btnKeyClicked");
+		Scenes.Run(g.mainbusRecordArray.Count * Scenes.Step);
+		Assert.Equal(((CParkMapInfo)Tiles(g)[0]).GetRecordCameraPos(), GameObject.FindGameObjectsWithTag("CustomCamera")[0].transform.position);
 	}
 
 	[Fact]
