@@ -195,12 +195,12 @@ public class SaveStructure : ISerializable
             
             myData = new csEncodedData(string.Empty, Data5);
             tempstr = myData.GetOriginData();
-            fresult = 0f;
-            if(!float.TryParse(tempstr, out fresult))
+            double dresult = 0;
+            if(!double.TryParse(tempstr, out dresult))
             {
-                fresult = 0f;
+                dresult = 0;
             }
-            result.CurrentScore = fresult;
+            result.CurrentScore = dresult;
             
             myData = new csEncodedData(string.Empty, Data6);
             tempstr = myData.GetOriginData();

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Shared level state: bus tuning, finger ownership, progress and score, and the health, black-mark
@@ -112,11 +113,11 @@ public class csBLGlobal : MonoBehaviour {
 		LoadData();
 
 		if(UserData.CurrentScore > 0){
-			string sScore = UserData.CurrentScore.ToString();
+			string sScore = UserData.CurrentScore.ToString(CultureInfo.InvariantCulture);
 			string[] sScores;
 			
-			// The saved score packs two numbers into one float, "result.speed"; e.g. 1234.56 gives
-			// ResultScore 1234 and ScoreSpeed 56.
+			// The saved score packs two numbers into one, "result.speed" with three speed digits;
+			// e.g. 1234.056 gives ResultScore 1234 and ScoreSpeed 56, and 1234.05 gives 50.
 			sScores = sScore.Split('.');
 			string sResult = sScores[0];
 			
@@ -127,7 +128,7 @@ public class csBLGlobal : MonoBehaviour {
 			string sScoreSpeed = "0";
 			
 			if(sScores.Length >= 2){
-				sScoreSpeed = sScores[1];		
+				sScoreSpeed = sScores[1].PadRight(3, '0');		
 			}
 			
 			if(!float.TryParse(sScoreSpeed, out ScoreSpeed)){
@@ -403,16 +404,17 @@ public class csBLGlobal : MonoBehaviour {
 	}
 
 	public void SaveData(){
-		// Fractional parts are dropped so the "result.speed" packing can be parsed back in Start.
+		// Fractional parts are dropped so the "result.speed" packing can be parsed back in Start;
+		// the speed keeps three digits, so a trailing zero is not lost in the number.
 		int intResult = (int)ResultScore;
 		int intScoreSpeed = (int)ScoreSpeed;
 		
 		string ResultScoreSting = intResult.ToString();
-		string ScoreSpeedSting = intScoreSpeed.ToString();
+		string ScoreSpeedSting = intScoreSpeed.ToString("000");
 		
 		string sScore = ResultScoreSting + "." + ScoreSpeedSting;
 		
-		if(!float.TryParse(sScore, out UserData.CurrentScore)){
+		if(!double.TryParse(sScore, NumberStyles.Float, CultureInfo.InvariantCulture, out UserData.CurrentScore)){
 			UserData.CurrentScore = 0;
 		}
 		

@@ -13,7 +13,8 @@ public class csUserData {
 	// A new player starts with full health.
 	public float Health = 1f;
 	public float RemainScore;
-	public float CurrentScore;
+	// A double, so a large "result.speed" pair from csBLGlobal keeps all its digits.
+	public double CurrentScore;
 	public float LastUpdateScore;
 
 	// Packed in base 20 by GameItems, so each stays within 0..19.

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -23,7 +24,7 @@ public class BonusTests : SceneTest
 	[Fact]
 	public void StartRestoresTheSavedScoreAndStartsEveryPart()
 	{
-		Save(u => { u.CurrentScore = 1234.56f; u.Licence = 2; });
+		Save(u => { u.CurrentScore = 1234.056; u.Licence = 2; });
 		MyAdMobManager.fBannerCreated = true;
 		csBLGlobal g = Start();
 		MyAdMobManager.fBannerCreated = false;
@@ -257,7 +258,7 @@ public class BonusTests : SceneTest
 
 		board.SendMessage("btnExitClicked");
 		Assert.Equal("SelectLevel", Application.loadedLevelName);
-		Assert.Equal(float.Parse((int)g.ResultScore + "." + (int)g.ScoreSpeed), Saved().CurrentScore);
+		Assert.Equal(double.Parse((int)g.ResultScore + "." + ((int)g.ScoreSpeed).ToString("000")), Saved().CurrentScore);
 	}
 
 	[Fact]
@@ -291,5 +292,23 @@ public class BonusTests : SceneTest
 		Scenes.Run(0.2f);
 		Assert.True(Saved().CurrentScore > 0f);
 		Assert.Equal((int)g.ResultScore, (int)Saved().CurrentScore);
+	}
+
+	[Fact]
+	public void ALargeScoreAndASpeedEndingInZeroComeBackUnderACommaLocale()
+	{
+		CultureInfo before = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			csBLGlobal g = Start();
+			g.ResultScore = 234567f;
+			g.ScoreSpeed = 40f;
+			g.SaveData();
+			Scenes.Setup(SaveFolder);
+			g = Start();
+			Assert.Equal(new[] { 234567f, 40f }, new[] { g.ResultScore, g.ScoreSpeed });
+		} finally {
+			CultureInfo.CurrentCulture = before;
+		}
 	}
 }

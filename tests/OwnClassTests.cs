@@ -11,14 +11,14 @@ public class OwnClassTests : SceneTest
 		Assert.True(Saved().fValiable);
 		Assert.Equal(1f, Saved().Health);
 		csUserData u = new csUserData { Name = "ann", Password = "pw", Score = 1234.5f, Health = 0.25f, RemainScore = 300,
-			CurrentScore = 12.34f, LastUpdateScore = 7, Reserve1 = 1, LevelMark = 2, BusType = 1, Licence = 3, BlackMarks = 4,
+			CurrentScore = 12.34, LastUpdateScore = 7, Reserve1 = 1, LevelMark = 2, BusType = 1, Licence = 3, BlackMarks = 4,
 			RemainBlackMarks = 19, LastUpdateLicence = 5, LastMaxLicence = 6, LastExperience = 18 };
 		new csSaveLoad().CreateXML(u);
 		Assert.DoesNotContain("ann", File.ReadAllText(Path.Combine(SaveFolder, "GameData.xml")));
 
 		csUserData back = Saved();
 		Assert.True(back.fValiable);
-		Assert.Equal(new object[] { "ann", "pw", 1234.5f, 0.25f, 300f, 12.34f, 7f, 1, 2, 1, 3, 4, 19, 5, 6, 18 },
+		Assert.Equal(new object[] { "ann", "pw", 1234.5f, 0.25f, 300f, 12.34, 7f, 1, 2, 1, 3, 4, 19, 5, 6, 18 },
 			new object[] { back.Name, back.Password, back.Score, back.Health, back.RemainScore, back.CurrentScore, back.LastUpdateScore,
 				back.Reserve1, back.LevelMark, back.BusType, back.Licence, back.BlackMarks, back.RemainBlackMarks,
 				back.LastUpdateLicence, back.LastMaxLicence, back.LastExperience });
