@@ -141,9 +141,9 @@ public class csBLGlobal : MonoBehaviour {
 			// out before distance is derived.
 			if(UserData.BusType == 1) resScore *= (1/(1+constBusWeight));
 			
-			// A zero ScoreSpeed or Licence divides by zero here and yields infinite or NaN
-			// distance and time.
-			AllDist = resScore * 180f / (0.001f * ScoreSpeed * UserData.Licence);
+			// csBLScore multiplies the score by Licence + 1, so that is what is divided back out. A
+			// zero ScoreSpeed divides by zero here and yields infinite or NaN distance and time.
+			AllDist = resScore * 180f / (0.001f * ScoreSpeed * (UserData.Licence+1));
 			// km/h to m/s uses 3.6; e.g. 1000 m at speed 36 gives 1000 / 36 * 3.6 = 100.
 			AllTime = AllDist / ScoreSpeed * 3.6f;
 

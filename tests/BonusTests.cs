@@ -30,17 +30,19 @@ public class BonusTests : SceneTest
 		MyAdMobManager.fBannerCreated = false;
 		Assert.Equal(1234f, g.ResultScore);
 		Assert.Equal(56f, g.ScoreSpeed);
-		Assert.Equal(1234f * 180f / (0.001f * 56f * 2), g.AllDist, 0);
+		Assert.Equal(1234f * 180f / (0.001f * 56f * 3), g.AllDist, 0);
 		Assert.Equal("hideBanner True", AdMobAndroid.calls.Last());
 		Assert.Equal("Bonus Level", GoogleAnalytics.instance.screens.Last());
 		Assert.Equal(350 * 1000 / 3600f, g.MaxSpeed_s, 3);
 		Assert.Equal(new[] { -1, -1, -1, -1 }, new[] { g.HandleId, g.MotorId, g.DirectionId, g.TopViewId });
 		Assert.True(g.gMapManager.Inited);
+		Scenes.Run(1.1f);
+		Assert.Equal(1234f, g.ResultScore, 0);
 
 		// Bus type 1 saved its score with the bus weight, which comes back out of the distance.
 		Scenes.Setup(SaveFolder);
 		Save(u => u.BusType = 1);
-		Assert.Equal(1234f / 1.2f * 180f / (0.001f * 56f * 2), Start().AllDist, 0);
+		Assert.Equal(1234f / 1.2f * 180f / (0.001f * 56f * 3), Start().AllDist, 0);
 	}
 
 	[Fact]
