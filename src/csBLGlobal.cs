@@ -142,10 +142,12 @@ public class csBLGlobal : MonoBehaviour {
 			if(UserData.BusType == 1) resScore *= (1/(1+constBusWeight));
 			
 			// csBLScore multiplies the score by Licence + 1, so that is what is divided back out. A
-			// zero ScoreSpeed divides by zero here and yields infinite or NaN distance and time.
-			AllDist = resScore * 180f / (0.001f * ScoreSpeed * (UserData.Licence+1));
-			// km/h to m/s uses 3.6; e.g. 1000 m at speed 36 gives 1000 / 36 * 3.6 = 100.
-			AllTime = AllDist / ScoreSpeed * 3.6f;
+			// zero ScoreSpeed cannot be divided out, so distance and time then stay at zero.
+			if(ScoreSpeed > 0){
+				AllDist = resScore * 180f / (0.001f * ScoreSpeed * (UserData.Licence+1));
+				// km/h to m/s uses 3.6; e.g. 1000 m at speed 36 gives 1000 / 36 * 3.6 = 100.
+				AllTime = AllDist / ScoreSpeed * 3.6f;
+			}
 
 		}else{
 			UserData.RemainScore = UserData.Score;
