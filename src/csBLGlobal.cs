@@ -434,7 +434,7 @@ public class csBLGlobal : MonoBehaviour {
 	
 	/// <summary>
 	/// Negative health first costs a black mark (up to five), then 100 reserve points per health
-	/// unit; a reserve under 100 gives a fraction, e.g. 40 points adds 0.04 health.
+	/// unit; a reserve of 100 or less gives its share, e.g. 40 points adds 0.4 health.
 	/// </summary>
 	public void ResetUserData(){
 		if(UserData.Health < 0f){
@@ -446,7 +446,7 @@ public class csBLGlobal : MonoBehaviour {
 					UserData.RemainScore -= 100;
 					UserData.Health += 1;
 				}else if(UserData.RemainScore > 0){
-					UserData.Health += UserData.RemainScore*0.001f;
+					UserData.Health += UserData.RemainScore*0.01f;
 					UserData.RemainScore = 0;
 				}else{
 					fBonousLevelDone = true;

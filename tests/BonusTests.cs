@@ -224,7 +224,7 @@ public class BonusTests : SceneTest
 		g.UserData.RemainScore = 40;
 		g.DownHealth(0.5f);
 		Assert.Equal(0f, g.UserData.RemainScore);
-		Assert.Equal(-0.46f, g.UserData.Health, 3);
+		Assert.Equal(-0.1f, g.UserData.Health, 3);
 		Assert.False(g.fBonousLevelDone);
 
 		g.DownHealth(0.1f);
