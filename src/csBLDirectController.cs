@@ -87,6 +87,7 @@ public class csBLDirectController : MonoBehaviour {
 						// marks none.
 						gValue.DirectionId = 0;
 						startPos = curPos;
+						lastPos = curPos;
 					}else if(gValue.DirectionId == 0){
 						lastPos = curPos;
 					}
