@@ -36,17 +36,17 @@ public class csBLSound : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if(!fSoundOff){
-			// While braking the engine loop is always stopped at the end, so the Play in the
-			// stopped branch does not last past this frame.
+			// While braking above 0.1 the brake plays and the engine fades; nearly stopped, the
+			// brake fades and the engine idles.
 			if(gValue.Brake>0){
 				if(gValue.curSpeed_s > 0.1f){
 					SndCtlBrake.Play();
+					SndCtlEngine.Stop();
 				}
 				else{
 					SndCtlBrake.Stop();
 					SndCtlEngine.Play();
 				}
-				SndCtlEngine.Stop();
 			}else{
 				if(gValue.curSpeed_s > 0.0f){
 					SndCtlEngine.Play();
