@@ -556,7 +556,7 @@ public class csBLVehicleManager : MonoBehaviour
 	/// Rotation rate passed to Rotate as degrees per second.
 	/// </summary>
 	public	float	GetRPM_s(float radius, float v_s){	//	RPM per sec
-		return v_s*60/2*Mathf.PI*radius;
+		return v_s*60/(2*Mathf.PI*radius);
 	}
 	
 	/// <summary>
