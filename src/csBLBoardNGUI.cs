@@ -189,8 +189,8 @@ public class csBLBoardNGUI : MonoBehaviour {
     {
         if (direct)
         {
-            // Checks one sprite of each pair, assuming the pair is always toggled together.
-            if (!spriteForward.activeSelf)
+            // Checks both direction bars, since the first-frame block in Update turns both pairs on.
+            if (!spriteForward.activeSelf || spriteBack.activeSelf)
             {
                 spriteForward.SetActive(true);
                 spriteForward1.SetActive(true);
@@ -200,7 +200,7 @@ public class csBLBoardNGUI : MonoBehaviour {
         }
         else
         {
-            if (!spriteBack.activeSelf)
+            if (!spriteBack.activeSelf || spriteForward.activeSelf)
             {
                 spriteForward.SetActive(false);
                 spriteForward1.SetActive(false);
