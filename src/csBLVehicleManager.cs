@@ -112,8 +112,8 @@ public class csBLVehicleManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Picks 20 distinct slots 100 m apart from -2000..2000 without 0, then sorts them in
-	/// descending order.
+	/// Picks 20 distinct slots 100 m apart from -2000..1900 without 0 (2000 would meet -2000 once
+	/// the lane wraps by 4000 m), then sorts them in descending order.
 	/// </summary>
 	public	void	CreateVehicles(){
 		ArrayList BackCars = new ArrayList();
@@ -124,7 +124,7 @@ public class csBLVehicleManager : MonoBehaviour
 			float fTmp = i*100;
 			ZPos.Add(fTmp);
 		}
-		for(int i=1;i<=VehicleCount;i++){
+		for(int i=1;i<VehicleCount;i++){
 			float fTmp = i*100;
 			ZPos.Add(fTmp);
 		}
@@ -172,7 +172,7 @@ public class csBLVehicleManager : MonoBehaviour
 			float fTmp = i*100;
 			ZPos.Add(fTmp);
 		}
-		for(int i=1;i<=VehicleCount;i++){
+		for(int i=1;i<VehicleCount;i++){
 			float fTmp = i*100;
 			ZPos.Add(fTmp);
 		}
@@ -254,7 +254,8 @@ public class csBLVehicleManager : MonoBehaviour
 	
 	/// <summary>
 	/// Rebuilds both lanes around the current position with slots offset 50 m so none is at zero
-	/// distance, reusing existing GameObjects.
+	/// distance, from -1950 to 1950 so no two meet when the lane wraps, reusing existing
+	/// GameObjects.
 	/// </summary>
 	void	InitVehicles(){
 		float[]	ShufPosCar = new float[VehicleCount];
@@ -271,7 +272,7 @@ public class csBLVehicleManager : MonoBehaviour
 			ZPos.Add(fTmp);
 			ZPos2.Add(fTmp);
 		}
-		for(int i=1;i<=VehicleCount;i++){
+		for(int i=0;i<VehicleCount;i++){
 			float fTmp = zNow+50.0f+i*100;
 			ZPos.Add(fTmp);
 			ZPos2.Add(fTmp);
