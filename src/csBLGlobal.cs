@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Shared level state: bus tuning, finger ownership, progress and score, and the health, black-mark
@@ -112,11 +113,11 @@ public class csBLGlobal : MonoBehaviour {
 		LoadData();
 
 		if(UserData.CurrentScore > 0){
-			string sScore = UserData.CurrentScore.ToString();
+			string sScore = UserData.CurrentScore.ToString(CultureInfo.InvariantCulture);
 			string[] sScores;
 			
-			// The saved score packs two numbers into one float, "result.speed"; e.g. 1234.56 gives
-			// ResultScore 1234 and ScoreSpeed 56.
+			// The saved score packs two numbers into one, "result.speed" with three speed digits;
+			// e.g. 1234.056 gives ResultScore 1234 and ScoreSpeed 56, and 1234.05 gives 50.
 			sScores = sScore.Split('.');
 			string sResult = sScores[0];
 			
@@ -127,7 +128,7 @@ public class csBLGlobal : MonoBehaviour {
 			string sScoreSpeed = "0";
 			
 			if(sScores.Length >= 2){
-				sScoreSpeed = sScores[1];		
+				sScoreSpeed = sScores[1].PadRight(3, '0');		
 			}
 			
 			if(!float.TryParse(sScoreSpeed, out ScoreSpeed)){
@@ -140,11 +141,13 @@ public class csBLGlobal : MonoBehaviour {
 			// out before distance is derived.
 			if(UserData.BusType == 1) resScore *= (1/(1+constBusWeight));
 			
-			// A zero ScoreSpeed or Licence divides by zero here and yields infinite or NaN
-			// distance and time.
-			AllDist = resScore * 180f / (0.001f * ScoreSpeed * UserData.Licence);
-			// km/h to m/s uses 3.6; e.g. 1000 m at speed 36 gives 1000 / 36 * 3.6 = 100.
-			AllTime = AllDist / ScoreSpeed * 3.6f;
+			// csBLScore multiplies the score by Licence + 1, so that is what is divided back out. A
+			// zero ScoreSpeed cannot be divided out, so distance and time then stay at zero.
+			if(ScoreSpeed > 0){
+				AllDist = resScore * 180f / (0.001f * ScoreSpeed * (UserData.Licence+1));
+				// km/h to m/s uses 3.6; e.g. 1000 m at speed 36 gives 1000 / 36 * 3.6 = 100.
+				AllTime = AllDist / ScoreSpeed * 3.6f;
+			}
 
 		}else{
 			UserData.RemainScore = UserData.Score;
@@ -403,16 +406,17 @@ public class csBLGlobal : MonoBehaviour {
 	}
 
 	public void SaveData(){
-		// Fractional parts are dropped so the "result.speed" packing can be parsed back in Start.
+		// Fractional parts are dropped so the "result.speed" packing can be parsed back in Start;
+		// the speed keeps three digits, so a trailing zero is not lost in the number.
 		int intResult = (int)ResultScore;
 		int intScoreSpeed = (int)ScoreSpeed;
 		
 		string ResultScoreSting = intResult.ToString();
-		string ScoreSpeedSting = intScoreSpeed.ToString();
+		string ScoreSpeedSting = intScoreSpeed.ToString("000");
 		
 		string sScore = ResultScoreSting + "." + ScoreSpeedSting;
 		
-		if(!float.TryParse(sScore, out UserData.CurrentScore)){
+		if(!double.TryParse(sScore, NumberStyles.Float, CultureInfo.InvariantCulture, out UserData.CurrentScore)){
 			UserData.CurrentScore = 0;
 		}
 		
@@ -430,7 +434,7 @@ public class csBLGlobal : MonoBehaviour {
 	
 	/// <summary>
 	/// Negative health first costs a black mark (up to five), then 100 reserve points per health
-	/// unit; a reserve under 100 gives a fraction, e.g. 40 points adds 0.04 health.
+	/// unit; a reserve of 100 or less gives its share, e.g. 40 points adds 0.4 health.
 	/// </summary>
 	public void ResetUserData(){
 		if(UserData.Health < 0f){
@@ -442,7 +446,7 @@ public class csBLGlobal : MonoBehaviour {
 					UserData.RemainScore -= 100;
 					UserData.Health += 1;
 				}else if(UserData.RemainScore > 0){
-					UserData.Health += UserData.RemainScore*0.001f;
+					UserData.Health += UserData.RemainScore*0.01f;
 					UserData.RemainScore = 0;
 				}else{
 					fBonousLevelDone = true;

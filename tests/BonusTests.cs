@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -23,23 +24,25 @@ public class BonusTests : SceneTest
 	[Fact]
 	public void StartRestoresTheSavedScoreAndStartsEveryPart()
 	{
-		Save(u => { u.CurrentScore = 1234.56f; u.Licence = 2; });
+		Save(u => { u.CurrentScore = 1234.056; u.Licence = 2; });
 		MyAdMobManager.fBannerCreated = true;
 		csBLGlobal g = Start();
 		MyAdMobManager.fBannerCreated = false;
 		Assert.Equal(1234f, g.ResultScore);
 		Assert.Equal(56f, g.ScoreSpeed);
-		Assert.Equal(1234f * 180f / (0.001f * 56f * 2), g.AllDist, 0);
+		Assert.Equal(1234f * 180f / (0.001f * 56f * 3), g.AllDist, 0);
 		Assert.Equal("hideBanner True", AdMobAndroid.calls.Last());
 		Assert.Equal("Bonus Level", GoogleAnalytics.instance.screens.Last());
 		Assert.Equal(350 * 1000 / 3600f, g.MaxSpeed_s, 3);
 		Assert.Equal(new[] { -1, -1, -1, -1 }, new[] { g.HandleId, g.MotorId, g.DirectionId, g.TopViewId });
 		Assert.True(g.gMapManager.Inited);
+		Scenes.Run(1.1f);
+		Assert.Equal(1234f, g.ResultScore, 0);
 
 		// Bus type 1 saved its score with the bus weight, which comes back out of the distance.
 		Scenes.Setup(SaveFolder);
 		Save(u => u.BusType = 1);
-		Assert.Equal(1234f / 1.2f * 180f / (0.001f * 56f * 2), Start().AllDist, 0);
+		Assert.Equal(1234f / 1.2f * 180f / (0.001f * 56f * 3), Start().AllDist, 0);
 	}
 
 	[Fact]
@@ -221,7 +224,7 @@ public class BonusTests : SceneTest
 		g.UserData.RemainScore = 40;
 		g.DownHealth(0.5f);
 		Assert.Equal(0f, g.UserData.RemainScore);
-		Assert.Equal(-0.46f, g.UserData.Health, 3);
+		Assert.Equal(-0.1f, g.UserData.Health, 3);
 		Assert.False(g.fBonousLevelDone);
 
 		g.DownHealth(0.1f);
@@ -257,7 +260,7 @@ public class BonusTests : SceneTest
 
 		board.SendMessage("btnExitClicked");
 		Assert.Equal("SelectLevel", Application.loadedLevelName);
-		Assert.Equal(float.Parse((int)g.ResultScore + "." + (int)g.ScoreSpeed), Saved().CurrentScore);
+		Assert.Equal(double.Parse((int)g.ResultScore + "." + ((int)g.ScoreSpeed).ToString("000")), Saved().CurrentScore);
 	}
 
 	[Fact]
@@ -291,5 +294,23 @@ public class BonusTests : SceneTest
 		Scenes.Run(0.2f);
 		Assert.True(Saved().CurrentScore > 0f);
 		Assert.Equal((int)g.ResultScore, (int)Saved().CurrentScore);
+	}
+
+	[Fact]
+	public void ALargeScoreAndASpeedEndingInZeroComeBackUnderACommaLocale()
+	{
+		CultureInfo before = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			csBLGlobal g = Start();
+			g.ResultScore = 234567f;
+			g.ScoreSpeed = 40f;
+			g.SaveData();
+			Scenes.Setup(SaveFolder);
+			g = Start();
+			Assert.Equal(new[] { 234567f, 40f }, new[] { g.ResultScore, g.ScoreSpeed });
+		} finally {
+			CultureInfo.CurrentCulture = before;
+		}
 	}
 }
