@@ -272,7 +272,7 @@ public class csBLVehicleManager : MonoBehaviour
 			ZPos.Add(fTmp);
 			ZPos2.Add(fTmp);
 		}
-		for(int i=0;i<VehicleCount;i++){
+		for(int i=1;i<VehicleCount;i++){
 			float fTmp = zNow+50.0f+i*100;
 			ZPos.Add(fTmp);
 			ZPos2.Add(fTmp);
