@@ -118,17 +118,17 @@ public class csBLBoardNGUI : MonoBehaviour {
         {
             spriteBLMT.SetActive(true);
             spriteBRMT.SetActive(true);
-            spriteForward.gameObject.SetActive(true);
-            spriteForward1.gameObject.SetActive(true);
-            spriteBack.gameObject.SetActive(true);
-            spriteBack1.gameObject.SetActive(true);
+            spriteForward.gameObject.SetActive(gValue.fIsForward);
+            spriteForward1.gameObject.SetActive(gValue.fIsForward);
+            spriteBack.gameObject.SetActive(!gValue.fIsForward);
+            spriteBack1.gameObject.SetActive(!gValue.fIsForward);
             spriteAccelTe.gameObject.SetActive(true);
             spriteAccel.gameObject.SetActive(true);
             spriteBrakeTe.gameObject.SetActive(true);
             spriteBrake.gameObject.SetActive(true);
         }
-        // The direction sprites are set after the block above, which also turns the back sprites
-        // on.
+        // The direction sprites are set after the block above, which shows only the pair the bus
+        // drives in.
         SetDirect(gValue.fIsForward);
         // Health is taken as 0..1; the bar width gets 1 minus it, so full health gives a
         // zero-width bar.
@@ -189,8 +189,8 @@ public class csBLBoardNGUI : MonoBehaviour {
     {
         if (direct)
         {
-            // Checks both direction bars, since the first-frame block in Update turns both pairs on.
-            if (!spriteForward.activeSelf || spriteBack.activeSelf)
+            // Checks one sprite of each pair, assuming the pair is always toggled together.
+            if (!spriteForward.activeSelf)
             {
                 spriteForward.SetActive(true);
                 spriteForward1.SetActive(true);
@@ -200,7 +200,7 @@ public class csBLBoardNGUI : MonoBehaviour {
         }
         else
         {
-            if (!spriteBack.activeSelf || spriteForward.activeSelf)
+            if (!spriteBack.activeSelf)
             {
                 spriteForward.SetActive(false);
                 spriteForward1.SetActive(false);
