@@ -944,12 +944,12 @@ public class csVehicleManager : MonoBehaviour {
 			bool fAvailableNext = false;
 			
 			// 두 차량간의 최단 거리를 계산
-			int iii = (int)tempzone.localScale.y-1;
+			int stepCount = (int)tempzone.localScale.y-1;
 			// 제일 가까운차와 나의 차이
-			float ccc = tempzone.localScale.x;
+			float ownSpeed_h = tempzone.localScale.x;
 			// 제일 가까운차의 높이 보간값 CarPosList 변수의 Element 숫자를 나타낸다.
 			// 해당위치를 가지고 간다.
-			int ddd = (int)tempanimObj.localScale.y;
+			int mainBusClear = (int)tempanimObj.localScale.y;
 			
 			// 충돌 시뮬레이션 오브젝트 리포지션
 			tempFRect.position = tempBusObj.transform.FindChild("CollFLPos").position;
@@ -1032,16 +1032,16 @@ public class csVehicleManager : MonoBehaviour {
 					}
 				}
 			}else{
-				// TempPos scale y 1 marks that the main bus is not ahead. It is read back as ddd
-				// on a later frame.
+				// TempPos scale y 1 marks that the main bus is not ahead. It is read back as
+				// mainBusClear on a later frame.
 				tempanimObj.localScale = new Vector3(tempanimObj.localScale.x, 1f, tempanimObj.localScale.z);
 			}
 			
 			if(tempNextdist<15f){
 				
-				if(iii==0){
+				if(stepCount==0){
 					// 앞의 차량이 1개 웨이포인트에 있는 경우
-					if(ddd==0){
+					if(mainBusClear==0){
 						tempPos = new Vector3(tempBusObj.transform.position.x, 0f, tempBusObj.transform.position.z);
 						tempanimObj.localPosition = tempPos;
 					}else{
@@ -1057,7 +1057,7 @@ public class csVehicleManager : MonoBehaviour {
 				if(tempNextdist>15f && fAvailableNext){
 					if(tempNextX>15f){
 						// 앞쪽 웨이포인트에 차량이 있지만 아직 멀어서 멈출 필요가 없음
-						if(iii==0){
+						if(stepCount==0){
 							// If the end point is nearer than the gap minus the 15 m margin, the
 							// vehicle keeps moving freely (zero target).
 							if(GetToEndDistance(tempBusObj)<(tempNextX-15f)){
@@ -1082,7 +1082,7 @@ public class csVehicleManager : MonoBehaviour {
 									}
 									// When this vehicle is slower than the one ahead, there is no
 									// need to slow down.
-									if(ccc<tempSpeed){
+									if(ownSpeed_h<tempSpeed){
 										tempPos = new Vector3(0f, 0f, 0f);
 									}else{
 										// The y of the target carries the speed of the vehicle
@@ -1241,12 +1241,12 @@ public class csVehicleManager : MonoBehaviour {
 			bool fAvailableNext = false;
 			
 			// 두 차량간의 최단 거리를 계산
-			int iii = (int)tempzone.localScale.y-1;
+			int stepCount = (int)tempzone.localScale.y-1;
 			// 제일 가까운차와 나의 차이
-			float ccc = tempzone.localScale.x;
+			float ownSpeed_h = tempzone.localScale.x;
 			// 제일 가까운차의 높이 보간값 CarPosList 변수의 Element 숫자를 나타낸다.
 			// 해당위치를 가지고 간다.
-			int ddd = (int)tempanimObj.localScale.y;
+			int mainBusClear = (int)tempanimObj.localScale.y;
 			
 			// 충돌 시뮬레이션 오브젝트 리포지션
 			tempFRect.position = tempCarObj.transform.FindChild("CollFLPos").position;
@@ -1330,9 +1330,9 @@ public class csVehicleManager : MonoBehaviour {
 			
 			if(tempNextdist<15f){
 				// 앞의 차량과 Safe 하지 못하면 
-				if(iii==0){
+				if(stepCount==0){
 					// 앞의 차량이 1개 웨이포인트에 있는 경우
-					if(ddd==0){
+					if(mainBusClear==0){
 						tempPos = new Vector3(tempCarObj.transform.position.x, 0f, tempCarObj.transform.position.z);
 						tempanimObj.localPosition = tempPos;
 					}else{
@@ -1348,7 +1348,7 @@ public class csVehicleManager : MonoBehaviour {
 				if(tempNextdist>15f && fAvailableNext){
 					if(tempNextX>15f){
 						// 앞쪽 웨이포인트에 차량이 있지만 아직 멀어서 멈출 필요가 없음
-						if(iii==0){
+						if(stepCount==0){
 							if(GetToEndDistance(tempCarObj)<(tempNextX-15f)){
 								tempPos = new Vector3(0f, 0f, 0f);
 							}else{
@@ -1365,7 +1365,7 @@ public class csVehicleManager : MonoBehaviour {
 									}else{
 										tempSpeed = nextObj.transform.FindChild("EndPos").localScale.x;
 									}
-									if(ccc<tempSpeed){
+									if(ownSpeed_h<tempSpeed){
 										tempPos = new Vector3(0f, 0f, 0f);
 									}else{
 										tempPos = new Vector3(calctargetpos.position.x, tempSpeed, calctargetpos.position.z);
