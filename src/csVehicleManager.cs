@@ -1521,9 +1521,9 @@ public class csVehicleManager : MonoBehaviour {
 		return Mathf.Sqrt((oriPos.x-endPos.x)*(oriPos.x-endPos.x) + (oriPos.z-endPos.z)*(oriPos.z-endPos.z));
 	}
 
-	private void vehicleSetVisible(GameObject go, bool flag){
+	private void vehicleSetVisible(GameObject go, bool visible){
 		GameObject obj = go.transform.FindChild("Graphics").gameObject;
-		if(flag){
+		if(visible){
 			if(!obj.activeSelf){
 				obj.SetActive(true);	
 			}
