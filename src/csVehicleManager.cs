@@ -509,8 +509,7 @@ public class csVehicleManager : MonoBehaviour {
 		}
 
 		// 5대의 색상버스와 5대의 배경차량의 정보를 리스트에 저장한다.
-		csVehicleRecordData curRecordData = null;
-		curRecordData = new csVehicleRecordData();
+		csVehicleRecordData curRecordData = new csVehicleRecordData();
 		gValue.vehicleRecordArray.Add(curRecordData);
 		
 		// 메인버스 정보를 매프레임 임시저장한다.
@@ -658,8 +657,7 @@ public class csVehicleManager : MonoBehaviour {
 			curMainDataNum++;
 		}else{
 			// fixedUpdate이고 RecordMode일때 
-			csMainBusRecordData curMainRecordData = null;
-			curMainRecordData = new csMainBusRecordData();
+			csMainBusRecordData curMainRecordData = new csMainBusRecordData();
 			gValue.mainbusRecordArray.Add(curMainRecordData);
 			// The count is taken before this frame's LateUpdate adds a vehicle frame, so it points
 			// one past the last stored index. Replay clamps it to the last index.
