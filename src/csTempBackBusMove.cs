@@ -176,46 +176,46 @@ public class csTempBackBusMove : MonoBehaviour
     public void MoveVehiclePos(GameObject vehicleGO)
     {
         // The index of the waypoint just reached is stored in EndPos's localScale.z.
-        Transform transform = vehicleGO.transform.FindChild("EndPos");
-        int num = (int)transform.localScale.z;
-        num++;
+        Transform endPosT = vehicleGO.transform.FindChild("EndPos");
+        int nextPosNum = (int)endPosT.localScale.z;
+        nextPosNum++;
         if (vehicleGO.tag == "BackCar")
         {
             // Past the last waypoint the vehicle jumps back to waypoint 0 and heads for waypoint
             // 1; waypoint 0's height is its speed in km/h, as on spawn.
-            if (num >= this.CarPosList.Count)
+            if (nextPosNum >= this.CarPosList.Count)
             {
                 float y = ((GameObject)this.CarPosList[0]).transform.position.y;
                 vehicleGO.transform.position = new Vector3(((GameObject)this.CarPosList[0]).transform.position.x, 0f, ((GameObject)this.CarPosList[0]).transform.position.z);
                 vehicleGO.transform.eulerAngles = new Vector3(0f, ((GameObject)this.CarPosList[0]).transform.eulerAngles.y, 0f);
-                transform.localPosition = ((GameObject)this.CarPosList[1]).transform.position;
-                transform.localEulerAngles = ((GameObject)this.CarPosList[1]).transform.eulerAngles;
-                transform.localScale = new Vector3(y, ((GameObject)this.CarPosList[1]).transform.localScale.y, ((GameObject)this.CarPosList[1]).transform.localScale.z);
+                endPosT.localPosition = ((GameObject)this.CarPosList[1]).transform.position;
+                endPosT.localEulerAngles = ((GameObject)this.CarPosList[1]).transform.eulerAngles;
+                endPosT.localScale = new Vector3(y, ((GameObject)this.CarPosList[1]).transform.localScale.y, ((GameObject)this.CarPosList[1]).transform.localScale.z);
                 return;
             }
             // Otherwise the speed in scale x is kept while the target moves to the next waypoint.
-            float x = transform.localScale.x;
-            transform.localPosition = ((GameObject)this.CarPosList[num]).transform.position;
-            transform.localEulerAngles = ((GameObject)this.CarPosList[num]).transform.eulerAngles;
-            transform.localScale = new Vector3(x, ((GameObject)this.CarPosList[num]).transform.localScale.y, ((GameObject)this.CarPosList[num]).transform.localScale.z);
+            float x = endPosT.localScale.x;
+            endPosT.localPosition = ((GameObject)this.CarPosList[nextPosNum]).transform.position;
+            endPosT.localEulerAngles = ((GameObject)this.CarPosList[nextPosNum]).transform.eulerAngles;
+            endPosT.localScale = new Vector3(x, ((GameObject)this.CarPosList[nextPosNum]).transform.localScale.y, ((GameObject)this.CarPosList[nextPosNum]).transform.localScale.z);
         }
         else
         {
-            if (num >= this.BusPosList.Count)
+            if (nextPosNum >= this.BusPosList.Count)
             {
                 float y2 = ((GameObject)this.BusPosList[0]).transform.position.y;
                 vehicleGO.transform.position = new Vector3(((GameObject)this.BusPosList[0]).transform.position.x, 0f, ((GameObject)this.BusPosList[0]).transform.position.z);
                 vehicleGO.transform.eulerAngles = new Vector3(0f, ((GameObject)this.BusPosList[0]).transform.eulerAngles.y, 0f);
-                transform.localPosition = ((GameObject)this.BusPosList[1]).transform.position;
-                transform.localEulerAngles = ((GameObject)this.BusPosList[1]).transform.eulerAngles;
-                transform.localScale = new Vector3(y2, ((GameObject)this.BusPosList[1]).transform.localScale.y, ((GameObject)this.BusPosList[1]).transform.localScale.z);
+                endPosT.localPosition = ((GameObject)this.BusPosList[1]).transform.position;
+                endPosT.localEulerAngles = ((GameObject)this.BusPosList[1]).transform.eulerAngles;
+                endPosT.localScale = new Vector3(y2, ((GameObject)this.BusPosList[1]).transform.localScale.y, ((GameObject)this.BusPosList[1]).transform.localScale.z);
                 return;
             }
-            float x2 = transform.localScale.x;
-            transform.localPosition = ((GameObject)this.BusPosList[num]).transform.position;
-            transform.localEulerAngles = ((GameObject)this.BusPosList[num]).transform.eulerAngles;
-            transform.localScale = ((GameObject)this.BusPosList[num]).transform.localScale;
-            transform.localScale = new Vector3(x2, ((GameObject)this.BusPosList[num]).transform.localScale.y, ((GameObject)this.BusPosList[num]).transform.localScale.z);
+            float x2 = endPosT.localScale.x;
+            endPosT.localPosition = ((GameObject)this.BusPosList[nextPosNum]).transform.position;
+            endPosT.localEulerAngles = ((GameObject)this.BusPosList[nextPosNum]).transform.eulerAngles;
+            endPosT.localScale = ((GameObject)this.BusPosList[nextPosNum]).transform.localScale;
+            endPosT.localScale = new Vector3(x2, ((GameObject)this.BusPosList[nextPosNum]).transform.localScale.y, ((GameObject)this.BusPosList[nextPosNum]).transform.localScale.z);
         }
     }
     /// <summary>
