@@ -62,32 +62,32 @@ public class csTempBackBusMove : MonoBehaviour
             GameObject gameObject2 = UnityEngine.Object.Instantiate(Resources.Load("BackBuses/Bus" + num4.ToString()), new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
             this.BusObjList.Add(gameObject2);
         }
-        GameObject[] array4 = GameObject.FindGameObjectsWithTag("CarPos");
+        GameObject[] carPosGOs = GameObject.FindGameObjectsWithTag("CarPos");
         // Sorts waypoints by their localScale.z, which holds the waypoint index; an index with no
         // matching waypoint is skipped, shortening the list.
-        for (int j = 0; j < array4.Length; j++)
+        for (int j = 0; j < carPosGOs.Length; j++)
         {
-            GameObject[] array5 = array4;
+            GameObject[] array5 = carPosGOs;
             for (int i = 0; i < array5.Length; i++)
             {
-                GameObject gameObject3 = array5[i];
-                if ((int)gameObject3.transform.localScale.z == j)
+                GameObject waypoint = array5[i];
+                if ((int)waypoint.transform.localScale.z == j)
                 {
-                    this.CarPosList.Add(gameObject3);
+                    this.CarPosList.Add(waypoint);
                     break;
                 }
             }
         }
-        GameObject[] array6 = GameObject.FindGameObjectsWithTag("BusPos");
-        for (int j = 0; j < array6.Length; j++)
+        GameObject[] busPosGOs = GameObject.FindGameObjectsWithTag("BusPos");
+        for (int j = 0; j < busPosGOs.Length; j++)
         {
-            GameObject[] array7 = array6;
+            GameObject[] array7 = busPosGOs;
             for (int i = 0; i < array7.Length; i++)
             {
-                GameObject gameObject4 = array7[i];
-                if ((int)gameObject4.transform.localScale.z == j)
+                GameObject waypoint = array7[i];
+                if ((int)waypoint.transform.localScale.z == j)
                 {
-                    this.BusPosList.Add(gameObject4);
+                    this.BusPosList.Add(waypoint);
                     break;
                 }
             }
@@ -120,52 +120,52 @@ public class csTempBackBusMove : MonoBehaviour
         }
         for (int k = 0; k < this.vehicleCount; k++)
         {
-            GameObject gameObject7 = (GameObject)this.CarObjList[k];
-            int num7 = (int)this.CarPosNumList[k];
+            GameObject carGO = (GameObject)this.CarObjList[k];
+            int posNum = (int)this.CarPosNumList[k];
             float y = 0f;
-            GameObject[] array8 = array4;
+            GameObject[] array8 = carPosGOs;
             for (int i = 0; i < array8.Length; i++)
             {
-                GameObject gameObject8 = array8[i];
-                if ((int)gameObject8.transform.localScale.z == num7)
+                GameObject waypoint = array8[i];
+                if ((int)waypoint.transform.localScale.z == posNum)
                 {
                     // Vehicles sit at height 0; the waypoint's y is kept as a speed value and
                     // written into EndPos's scale x.
-                    gameObject7.transform.position = new Vector3(gameObject8.transform.position.x, 0f, gameObject8.transform.position.z);
-                    gameObject7.transform.eulerAngles = new Vector3(0f, gameObject8.transform.eulerAngles.y, 0f);
-                    y = gameObject8.transform.position.y;
+                    carGO.transform.position = new Vector3(waypoint.transform.position.x, 0f, waypoint.transform.position.z);
+                    carGO.transform.eulerAngles = new Vector3(0f, waypoint.transform.eulerAngles.y, 0f);
+                    y = waypoint.transform.position.y;
                 }
-                if ((int)gameObject8.transform.localScale.z == num7 + 1)
+                if ((int)waypoint.transform.localScale.z == posNum + 1)
                 {
                     // EndPos holds the next waypoint's world position in its local position, and
                     // its scale carries the waypoint index in z.
-                    gameObject7.transform.FindChild("EndPos").localPosition = gameObject8.transform.position;
-                    gameObject7.transform.FindChild("EndPos").localEulerAngles = gameObject8.transform.eulerAngles;
-                    gameObject7.transform.FindChild("EndPos").localScale = gameObject8.transform.localScale;
+                    carGO.transform.FindChild("EndPos").localPosition = waypoint.transform.position;
+                    carGO.transform.FindChild("EndPos").localEulerAngles = waypoint.transform.eulerAngles;
+                    carGO.transform.FindChild("EndPos").localScale = waypoint.transform.localScale;
                 }
-                gameObject7.transform.FindChild("EndPos").localScale = new Vector3(y, gameObject7.transform.FindChild("EndPos").localScale.y, gameObject7.transform.FindChild("EndPos").localScale.z);
-                gameObject7.GetComponent<csVehicleMove>().InitStart();
+                carGO.transform.FindChild("EndPos").localScale = new Vector3(y, carGO.transform.FindChild("EndPos").localScale.y, carGO.transform.FindChild("EndPos").localScale.z);
+                carGO.GetComponent<csVehicleMove>().InitStart();
             }
-            GameObject gameObject9 = (GameObject)this.BusObjList[k];
-            num7 = (int)this.BusPosNumList[k];
-            GameObject[] array9 = array6;
+            GameObject busGO = (GameObject)this.BusObjList[k];
+            posNum = (int)this.BusPosNumList[k];
+            GameObject[] array9 = busPosGOs;
             for (int i = 0; i < array9.Length; i++)
             {
-                GameObject gameObject10 = array9[i];
-                if ((int)gameObject10.transform.localScale.z == num7)
+                GameObject waypoint = array9[i];
+                if ((int)waypoint.transform.localScale.z == posNum)
                 {
-                    gameObject9.transform.position = new Vector3(gameObject10.transform.position.x, 0f, gameObject10.transform.position.z);
-                    gameObject9.transform.eulerAngles = new Vector3(0f, gameObject10.transform.eulerAngles.y, 0f);
-                    y = gameObject10.transform.position.y;
+                    busGO.transform.position = new Vector3(waypoint.transform.position.x, 0f, waypoint.transform.position.z);
+                    busGO.transform.eulerAngles = new Vector3(0f, waypoint.transform.eulerAngles.y, 0f);
+                    y = waypoint.transform.position.y;
                 }
-                if ((int)gameObject10.transform.localScale.z == num7 + 1)
+                if ((int)waypoint.transform.localScale.z == posNum + 1)
                 {
-                    gameObject9.transform.FindChild("EndPos").localPosition = gameObject10.transform.position;
-                    gameObject9.transform.FindChild("EndPos").localEulerAngles = gameObject10.transform.eulerAngles;
-                    gameObject9.transform.FindChild("EndPos").localScale = gameObject10.transform.localScale;
+                    busGO.transform.FindChild("EndPos").localPosition = waypoint.transform.position;
+                    busGO.transform.FindChild("EndPos").localEulerAngles = waypoint.transform.eulerAngles;
+                    busGO.transform.FindChild("EndPos").localScale = waypoint.transform.localScale;
                 }
-                gameObject9.transform.FindChild("EndPos").localScale = new Vector3(y, gameObject9.transform.FindChild("EndPos").localScale.y, gameObject9.transform.FindChild("EndPos").localScale.z);
-                gameObject9.GetComponent<csVehicleMove>().InitStart();
+                busGO.transform.FindChild("EndPos").localScale = new Vector3(y, busGO.transform.FindChild("EndPos").localScale.y, busGO.transform.FindChild("EndPos").localScale.z);
+                busGO.GetComponent<csVehicleMove>().InitStart();
             }
         }
         this.VehiclesInited = true;
