@@ -67,10 +67,9 @@ public class csTempBackBusMove : MonoBehaviour
         // matching waypoint is skipped, shortening the list.
         for (int j = 0; j < carPosGOs.Length; j++)
         {
-            GameObject[] array5 = carPosGOs;
-            for (int i = 0; i < array5.Length; i++)
+            for (int i = 0; i < carPosGOs.Length; i++)
             {
-                GameObject waypoint = array5[i];
+                GameObject waypoint = carPosGOs[i];
                 if ((int)waypoint.transform.localScale.z == j)
                 {
                     this.CarPosList.Add(waypoint);
@@ -81,10 +80,9 @@ public class csTempBackBusMove : MonoBehaviour
         GameObject[] busPosGOs = GameObject.FindGameObjectsWithTag("BusPos");
         for (int j = 0; j < busPosGOs.Length; j++)
         {
-            GameObject[] array7 = busPosGOs;
-            for (int i = 0; i < array7.Length; i++)
+            for (int i = 0; i < busPosGOs.Length; i++)
             {
-                GameObject waypoint = array7[i];
+                GameObject waypoint = busPosGOs[i];
                 if ((int)waypoint.transform.localScale.z == j)
                 {
                     this.BusPosList.Add(waypoint);
@@ -123,10 +121,9 @@ public class csTempBackBusMove : MonoBehaviour
             GameObject carGO = (GameObject)this.CarObjList[k];
             int posNum = (int)this.CarPosNumList[k];
             float y = 0f;
-            GameObject[] array8 = carPosGOs;
-            for (int i = 0; i < array8.Length; i++)
+            for (int i = 0; i < carPosGOs.Length; i++)
             {
-                GameObject waypoint = array8[i];
+                GameObject waypoint = carPosGOs[i];
                 if ((int)waypoint.transform.localScale.z == posNum)
                 {
                     // Vehicles sit at height 0; the waypoint's y is kept as a speed value and
@@ -148,10 +145,9 @@ public class csTempBackBusMove : MonoBehaviour
             }
             GameObject busGO = (GameObject)this.BusObjList[k];
             posNum = (int)this.BusPosNumList[k];
-            GameObject[] array9 = busPosGOs;
-            for (int i = 0; i < array9.Length; i++)
+            for (int i = 0; i < busPosGOs.Length; i++)
             {
-                GameObject waypoint = array9[i];
+                GameObject waypoint = busPosGOs[i];
                 if ((int)waypoint.transform.localScale.z == posNum)
                 {
                     busGO.transform.position = new Vector3(waypoint.transform.position.x, 0f, waypoint.transform.position.z);
