@@ -45,7 +45,7 @@ public class csVehicleManager1 : MonoBehaviour {
         vehicleCount = gValue.VehicleCount;
         vehicleCount = 10;
 
-        GameObject[] MainBusGOs = (GameObject[])GameObject.FindGameObjectsWithTag("MainBus");
+        GameObject[] MainBusGOs = GameObject.FindGameObjectsWithTag("MainBus");
         if (MainBusGOs.Length > 0)
         {
             MainBusGO = MainBusGOs[0];
