@@ -84,7 +84,6 @@ public class csVehicleMove1 : MonoBehaviour {
 		// If several cameras are tagged "CustomCamera", the last one found wins.
 		for(int i=0;i<Camera.allCameras.Length;i++)
 		{
-			string tag = Camera.allCameras[i].gameObject.tag;
 			if(Camera.allCameras[i].gameObject.tag == "CustomCamera")
 			{
 				lookTarget = Camera.allCameras[i].transform;
