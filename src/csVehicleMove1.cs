@@ -352,12 +352,11 @@ public class csVehicleMove1 : MonoBehaviour {
 	public void CheckAndMoveNext(Vector3 startpos, Vector3 endpos, int endposnum)
 	{
 		// Hands over to the next route point only once the target is reached or passed.
-		int ts = endposnum;
 		if(!ReachTarget(startpos, endpos))
         {
         	return;
         }	
-  		gVehicleManager.MoveNext(this.gameObject, ts, CurVelocity_s, VehicleNo);
+  		gVehicleManager.MoveNext(this.gameObject, endposnum, CurVelocity_s, VehicleNo);
 	}
 	
 	//Check Reach?
