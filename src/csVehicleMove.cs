@@ -86,7 +86,7 @@ public class csVehicleMove : MonoBehaviour {
         Wheel_BR_Mesh = transform.FindChild("Wheel_BR_Mesh");
 
 
-        GameObject[] mainBusGO = (GameObject[])GameObject.FindGameObjectsWithTag("MainBus");
+        GameObject[] mainBusGO = GameObject.FindGameObjectsWithTag("MainBus");
 
         if (mainBusGO.Length > 0)
         {
@@ -230,7 +230,7 @@ public class csVehicleMove : MonoBehaviour {
                 }
                 else
                 {
-                    tempPos = tCollCPos.position + (tCollCPos.forward * (float)(tempD - (15)));
+                    tempPos = tCollCPos.position + (tCollCPos.forward * (tempD - (15)));
                     if (collobj.tag == "MainBus")
                     {
                         tempPos.y = GetHourSpeed(collobj.GetComponent<csGlobal>().curSpeed_s);
@@ -256,7 +256,7 @@ public class csVehicleMove : MonoBehaviour {
 
     float GetDistance(Vector3 start, Vector3 end)
     {
-        return Mathf.Sqrt((float)((((start.x - end.x) * (start.x - end.x)) + ((start.z - end.z) * (start.z - end.z)))));
+        return Mathf.Sqrt(((start.x - end.x) * (start.x - end.x)) + ((start.z - end.z) * (start.z - end.z)));
     }
 
     /// <summary>
@@ -473,7 +473,7 @@ public class csVehicleMove : MonoBehaviour {
     public float GetRPM_s(float radius, float v_s)
     {
         // At 0.5 m radius, 10 m/s gives 600 / 3.14 ≈ 191.
-        return ((v_s * 60) / ((float)(2 * Mathf.PI) * radius));
+        return ((v_s * 60) / (2 * Mathf.PI * radius));
     }
 
     /// <summary>
@@ -546,7 +546,7 @@ public class csVehicleMove : MonoBehaviour {
     Vector3 moveOffset(Vector3 start, Vector3 target, float V, float deltatime)
     {
         Vector3 normalTV = new Vector3(0f, 0f, 0f);
-        float distance = (float)(V * deltatime);
+        float distance = V * deltatime;
         normalTV = target - start;
         normalTV.Normalize();
         normalTV *= distance;
