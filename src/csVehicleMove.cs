@@ -270,25 +270,25 @@ public class csVehicleMove : MonoBehaviour {
         linerB = 0f;
         stepAngle = 0f;
 
-        Vector3 whilepos = tTempPos.localPosition;
+        Vector3 tempPos = tTempPos.localPosition;
         float endSpeed = 0f;
 
         float startSpeed = tEndPos.localScale.x;
 
         int EndLane = (int)(tEndPos.localScale.y - (1f));
 
-        if (whilepos != new Vector3(0f, 0f, 0f))
+        if (tempPos != new Vector3(0f, 0f, 0f))
         {
             vecCurPos = transform.position;
-            vecEndPos = whilepos;
-            float InitSpeed_s = whilepos.y;
+            vecEndPos = tempPos;
+            float tempSpeed = tempPos.y;
             vecEndPos.y = 0f;
 
             distance = GetDistance(vecCurPos, vecEndPos);
 
             // Equal speeds use a constant-speed leg; this also avoids dividing by a zero speed
             // difference.
-            if (Mathf.Abs(startSpeed - InitSpeed_s) < 0.001f)
+            if (Mathf.Abs(startSpeed - tempSpeed) < 0.001f)
             {
                 linerA = 0f;
                 linerB = GetSecondSpeed(startSpeed);
@@ -297,7 +297,7 @@ public class csVehicleMove : MonoBehaviour {
             }
             else
             {
-                T = 2 * distance / GetSecondSpeed(InitSpeed_s + startSpeed);
+                T = 2 * distance / GetSecondSpeed(tempSpeed + startSpeed);
                 if (T == 0f)
                 {
                     linerA = 0f;
@@ -305,7 +305,7 @@ public class csVehicleMove : MonoBehaviour {
                 }
                 else
                 {
-                    linerA = GetSecondSpeed(InitSpeed_s - startSpeed) / T;
+                    linerA = GetSecondSpeed(tempSpeed - startSpeed) / T;
                     linerB = GetSecondSpeed(startSpeed);
                 }
             }
@@ -334,14 +334,14 @@ public class csVehicleMove : MonoBehaviour {
 
                     // Vector3.Angle never exceeds 180, so the turn rate is the heading gap spread
                     // over T and scaled by the lane value.
-                    float ritstep = Vector3.Angle(transform.forward, tStartPos.forward);
-                    if (ritstep > 180)
+                    float targetAngle = Vector3.Angle(transform.forward, tStartPos.forward);
+                    if (targetAngle > 180)
                     {
                         stepAngle = 0f;
                     }
                     else
                     {
-                        stepAngle = ritstep / T * EndLane;
+                        stepAngle = targetAngle / T * EndLane;
                     }
                 }
                 else
@@ -368,14 +368,14 @@ public class csVehicleMove : MonoBehaviour {
                         tStartPos.position = new Vector3(tEndPos.localPosition.x, 0f, tEndPos.localPosition.z);
                         tStartPos.eulerAngles = new Vector3(0f, tEndPos.eulerAngles.y, 0f);
 
-                        float ritstep = Vector3.Angle(transform.forward, tStartPos.forward);
-                        if (ritstep > 180)
+                        float targetAngle = Vector3.Angle(transform.forward, tStartPos.forward);
+                        if (targetAngle > 180)
                         {
                             stepAngle = 0f;
                         }
                         else
                         {
-                            stepAngle = ritstep / T * EndLane;
+                            stepAngle = targetAngle / T * EndLane;
                         }
                     }
                     else
@@ -400,7 +400,7 @@ public class csVehicleMove : MonoBehaviour {
         Debug.Log("T:" + T.ToString());
         Debug.Log("distance:" + distance.ToString());
         tEndPos.localScale = new Vector3(GetHourSpeed(curSpeed_s), tEndPos.localScale.y, tEndPos.localScale.z);
-        float yrl = tEndPos.eulerAngles.y;
+        float endAngle = tEndPos.eulerAngles.y;
         // Moves only when more than 1 mm from the target, which avoids normalising a near-zero
         // vector.
         if (GetDistance(vecCurPos, vecEndPos) > 0.001f)
@@ -411,8 +411,8 @@ public class csVehicleMove : MonoBehaviour {
             transform.eulerAngles = new Vector3(0, GetNormalAngle(transform.eulerAngles.y + stepangle), 0f);
         }
         // Front wheels steer toward the target waypoint's heading.
-        Wheel_FL.eulerAngles = new Vector3(0f, yrl, 0f);
-        Wheel_FR.eulerAngles = new Vector3(0f, yrl, 0f);
+        Wheel_FL.eulerAngles = new Vector3(0f, endAngle, 0f);
+        Wheel_FR.eulerAngles = new Vector3(0f, endAngle, 0f);
 
         Debug.Log("LinerA:" + linerA.ToString());
         Debug.Log("speed:" + curSpeed_s.ToString());
