@@ -101,18 +101,18 @@ public class csHandleController : MonoBehaviour
         if (Application.platform == RuntimePlatform.Android ||
             Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            int CountAdjustMent = Input.touchCount;
-            if (CountAdjustMent == 0)
+            int touchCount = Input.touchCount;
+            if (touchCount == 0)
             {
                 gValue.HandleId = -1;
             }
             else
             {
-                for (int i = 0; i < CountAdjustMent; i++)
+                for (int i = 0; i < touchCount; i++)
                 {
-                    Touch TouchAdjustMent = Input.GetTouch(i);
+                    Touch touch = Input.GetTouch(i);
 
-                    Vector2 vecTouchPos = ScreenToGUIPoint(TouchAdjustMent.position);
+                    Vector2 vecTouchPos = ScreenToGUIPoint(touch.position);
                     // Touches within limit pixels of the wheel centre are ignored, because the
                     // angle between vectors near the centre swings wildly for tiny moves.
                     if (GetDistance(handle_CenterPos, vecTouchPos) > limit)
@@ -122,15 +122,15 @@ public class csHandleController : MonoBehaviour
                             // The first touch inside the steer rect claims the wheel; later
                             // fingers are ignored until HandleId goes back to -1.
                             if (gValue.HandleId == -1)
-                                gValue.HandleId = gValue.Reg_HandleId(TouchAdjustMent.fingerId);
+                                gValue.HandleId = gValue.Reg_HandleId(touch.fingerId);
 
-                            if (TouchAdjustMent.fingerId == gValue.HandleId)
+                            if (touch.fingerId == gValue.HandleId)
                             {
                                 // A zero prevPos marks "no drag in progress", so the first sample
                                 // only sets the anchor and adds no rotation.
                                 if (prevPos.x == 0 && prevPos.y == 0)
                                 {
-                                    prevPos = ScreenToGUIPoint(TouchAdjustMent.position);
+                                    prevPos = ScreenToGUIPoint(touch.position);
                                 }
                                 else if(vecTouchPos != prevPos)
                                 {
@@ -167,10 +167,10 @@ public class csHandleController : MonoBehaviour
 
                     // The release check runs for every touch, so a finger that ends inside the
                     // centre dead zone clears HandleId too.
-                    if (TouchAdjustMent.phase == TouchPhase.Ended ||
-                        TouchAdjustMent.phase == TouchPhase.Canceled)
+                    if (touch.phase == TouchPhase.Ended ||
+                        touch.phase == TouchPhase.Canceled)
                     {
-                        if (gValue.HandleId == TouchAdjustMent.fingerId)
+                        if (gValue.HandleId == touch.fingerId)
                         {
                             gValue.HandleId = -1;
                         }
