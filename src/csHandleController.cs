@@ -301,7 +301,7 @@ public class csHandleController : MonoBehaviour
     {
         // Flips Y because screen input has its origin at the bottom while GUI rects use the top,
         // e.g. y=0 on a 1080 high screen becomes 1080.
-        return new Vector2(input.x, Interpolate(input.y, (float)Screen.height, 0.0f, 0.0f, (float)Screen.height));
+        return new Vector2(input.x, Interpolate(input.y, Screen.height, 0.0f, 0.0f, Screen.height));
     }
 
 
