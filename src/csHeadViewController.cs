@@ -116,7 +116,7 @@ public class csHeadViewController : MonoBehaviour
     /// </summary>
     Vector2 ScreenToGUIPoint(Vector2 input)
     {
-        return new Vector2(input.x, Interpolate(input.y, (float)Screen.height, 0.0f, 0.0f, (float)Screen.height));
+        return new Vector2(input.x, Interpolate(input.y, Screen.height, 0.0f, 0.0f, Screen.height));
     }
 
     /// <summary>
