@@ -15,7 +15,7 @@ public class csTopViewController : MonoBehaviour
     private void Start()
     {
         this.gValue = base.GetComponent<csGlobal>();
-        this.touchArea = new Rect((float)Screen.width * 0.8f, 0f, (float)Screen.width * 0.2f, (float)Screen.height * 0.3f);
+        this.touchArea = new Rect(Screen.width * 0.8f, 0f, Screen.width * 0.2f, Screen.height * 0.3f);
     }
     private void Update()
     {
@@ -76,7 +76,7 @@ public class csTopViewController : MonoBehaviour
     /// </summary>
     private Vector2 ScreenToGUIPoint(Vector2 input)
     {
-        return new Vector2(input.x, this.Interpolate(input.y, (float)Screen.height, 0f, 0f, (float)Screen.height));
+        return new Vector2(input.x, this.Interpolate(input.y, Screen.height, 0f, 0f, Screen.height));
     }
     private float Interpolate(float xVar, float xMin, float xMax, float yMin, float yMax)
     {
