@@ -273,12 +273,12 @@ public class csMapManager : MonoBehaviour {
 			// follows the last one.
 			if (count > mapCount) { mapCreated = true; break; }
 			// Once the corner budget is spent, only straight pieces may be placed.
-			bool remaincos = curRemainCos == 0;
+			bool nomorecos = curRemainCos == 0;
 			// Corners are forced once the remaining budget reaches the number of tiles left,
 			// counted against a fixed 50 rather than mapCount; for example, at count 45 with 6
 			// corners left, 6 >= 6 forces a corner.
 			bool MustCos = curRemainCos >= (50 - count + 1);
-			if (((CMapInfo)mapList[count]).CreateLogicalMap(prevX, prevZ, nextdirec, remaincos, MustCos))
+			if (((CMapInfo)mapList[count]).CreateLogicalMap(prevX, prevZ, nextdirec, nomorecos, MustCos))
 			{
 				curRemainCos--;
 			}
