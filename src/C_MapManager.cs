@@ -619,8 +619,7 @@ public class csMapManager : MonoBehaviour {
 	}
     public bool PosInParkingPlace(Vector3 pos)
     {
-        CParkMapInfo map = ((CParkMapInfo)mapList[mapList.Count - 1]);
-        return map.PosInMap(pos);
+        return ((CParkMapInfo)mapList[mapList.Count - 1]).PosInMap(pos);
     }
 
 }
