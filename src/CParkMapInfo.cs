@@ -98,8 +98,7 @@ public class CParkMapInfo
         }
 
         // Level is zero-based while the prefab names start at Level1.
-        int l = level + 1;
-        parksetname = "Level" + l;
+        parksetname = "Level" + (level + 1);
 
 
         //주차장에 버스 캐릭터 배정
