@@ -126,13 +126,11 @@ public class csScore : MonoBehaviour {
 				HardBraking =0;
 			}
 			
-			bool fGrounded = false;
-			fGrounded = gValue.groundedFL || gValue.groundedFR || gValue.groundedBL || gValue.groundedBR;
-			// The flag is inverted, so it is true when no wheel touches the ground; while
+			bool fGrounded = gValue.groundedFL || gValue.groundedFR || gValue.groundedBL || gValue.groundedBR;
+			// While no wheel touches the ground, that is while the bus is
 			// airborne, a roll beyond 45 degrees either way (the angle reads 0 to 360) ends in
 			// zero health.
-			fGrounded = !fGrounded;
-			if( fGrounded ) {
+			if( !fGrounded ) {
 				if( transform.eulerAngles.z > 45.0f && transform.eulerAngles.z < 315.0f ) {
 					gValue.UserData.Health=0;
 					goBonousMark.SetActive(false);
