@@ -108,8 +108,8 @@ public class csSocialManager : MonoBehaviour
                     {
                         // Whole seconds left, truncated: with a max time of 10 and 3.4 elapsed
                         // this shows 6.
-                        int num = (int)(ConstValue.SocialMaxTime - this.processingTime);
-                        this.lblSocialResult.text = num.ToString();
+                        int secondsLeft = (int)(ConstValue.SocialMaxTime - this.processingTime);
+                        this.lblSocialResult.text = secondsLeft.ToString();
                         this.lblSocialResult.alpha = 1f;
                     }
                 }
@@ -148,8 +148,8 @@ public class csSocialManager : MonoBehaviour
                     }
                     else
                     {
-                        int num2 = (int)(ConstValue.SocialMaxTime - this.gProcessingTime);
-                        this.lblSocialResult.text = num2.ToString();
+                        int secondsLeft = (int)(ConstValue.SocialMaxTime - this.gProcessingTime);
+                        this.lblSocialResult.text = secondsLeft.ToString();
                         this.lblSocialResult.alpha = 1f;
                     }
                 }
@@ -226,34 +226,34 @@ public class csSocialManager : MonoBehaviour
         this.ButtonState = "Submitting to Facebook ";
         // Example: LastUpdateScore 3, Licence 12, Score 250 gives 300000 + 20000 + (250 + 5000) =
         // 325250.
-        uint num = 0u;
-        csSaveLoad csSaveLoad = new csSaveLoad();
-        csUserData csUserData = csSaveLoad.LoadXML();
-        uint num2 = (uint)csUserData.LastUpdateScore;
-        num = num2 * 100000u;
-        num2 = (uint)csUserData.Licence;
-        uint num3 = 0u;
+        uint score = 0u;
+        csSaveLoad saveLoad = new csSaveLoad();
+        csUserData userData = saveLoad.LoadXML();
+        uint part = (uint)userData.LastUpdateScore;
+        score = part * 100000u;
+        part = (uint)userData.Licence;
+        uint licenceBonus = 0u;
         // A licence of 10 or more adds 5000 to the score part, since only its last digit fits the
         // 10000 slot.
-        if (num2 >= 10u)
+        if (part >= 10u)
         {
-            num3 = 5000u;
+            licenceBonus = 5000u;
         }
-        num2 %= 10u;
-        num += num2 * 10000u;
+        part %= 10u;
+        score += part * 10000u;
         // With no licence yet the current level score is sent instead of the saved score.
-        if (csUserData.Licence <= 0)
+        if (userData.Licence <= 0)
         {
-            num2 = (uint)this.gValue.LevelScore;
+            part = (uint)this.gValue.LevelScore;
         }
         else
         {
-            num2 = (uint)csUserData.Score + num3;
+            part = (uint)userData.Score + licenceBonus;
         }
-        num += num2;
+        score += part;
         this.SetAllButtonDisable();
         base.transform.FindChild("SpriteProgress").gameObject.SetActive(true);
-        GameFacebook.SaveScore(num);
+        GameFacebook.SaveScore(score);
     }
     /// <summary>
     /// Unlike the Facebook buttons, this needs no login check and does not disable the buttons
@@ -280,10 +280,10 @@ public class csSocialManager : MonoBehaviour
     /// </summary>
     private void FindMainBus()
     {
-        GameObject[] array = GameObject.FindGameObjectsWithTag("MainBus");
-        if (array.Length > 0)
+        GameObject[] buses = GameObject.FindGameObjectsWithTag("MainBus");
+        if (buses.Length > 0)
         {
-            this.MainBus = array[0];
+            this.MainBus = buses[0];
         }
         if (this.MainBus == null)
         {
