@@ -76,9 +76,7 @@ public class GameFacebook:MonoBehaviour {
     public static bool loggedIn {
 		get
 		{
-			bool result = false;
-			result = FacebookAndroid.isSessionValid();
-			return result;
+			return FacebookAndroid.isSessionValid();
 		}
 	}
 	static void OnDisable()
@@ -280,13 +278,10 @@ public class GameFacebook:MonoBehaviour {
 		}
 		
 		string url = "me/scores";
-		Dictionary<string, object> result;
-		
 		Dictionary<string, object> dics = new Dictionary<string, object>();
 		dics.Add("score", score.ToString());
-		result = dics;
 		
-		Facebook.instance.graphRequest(url, HTTPVerb.POST, result, OnPostScoreComplete);
+		Facebook.instance.graphRequest(url, HTTPVerb.POST, dics, OnPostScoreComplete);
 	}
 
 	static void OnPostScoreComplete(string error, object result)
@@ -339,16 +334,11 @@ public class GameFacebook:MonoBehaviour {
 		
 		var user= list["user"] as IDictionary;
 			
-		object objscore = list["score"];
-		uint score = Convert.ToUInt32(objscore);
+		uint score = Convert.ToUInt32(list["score"]);
 			
-		object myobj = user["id"];
-		string myname = Convert.ToString(myobj);
-		currentId = myname;
+		currentId = Convert.ToString(user["id"]);
 			
-		object nameobj = user["name"];
-		string name = Convert.ToString(nameobj);
-		currentName = name;
+		currentName = Convert.ToString(user["name"]);
 			
 		FacebookScore = score;
 		}
