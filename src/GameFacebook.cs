@@ -330,11 +330,11 @@ public class GameFacebook:MonoBehaviour {
 			FacebookScore = 0;
 			return;
 		}
-		var list = data[0] as IDictionary;
+		var entry = data[0] as IDictionary;
 		
-		var user= list["user"] as IDictionary;
+		var user= entry["user"] as IDictionary;
 			
-		uint score = Convert.ToUInt32(list["score"]);
+		uint score = Convert.ToUInt32(entry["score"]);
 			
 		currentId = Convert.ToString(user["id"]);
 			
@@ -405,11 +405,11 @@ public class GameFacebook:MonoBehaviour {
 			
 				uint newscore = Convert.ToUInt32(newdict["score"]);
 			
-				string newmyname = Convert.ToString(newuser["id"]);
+				string newid = Convert.ToString(newuser["id"]);
 			
 				string newname = Convert.ToString(newuser["name"]);
 			   	
-				string urlAvatar = "http://graph.facebook.com/" + newmyname + "/picture";
+				string urlAvatar = "http://graph.facebook.com/" + newid + "/picture";
 				userListNames.Add(newname);
 				userListScores.Add(newscore);
 				userAvatarStrs.Add(urlAvatar);
