@@ -289,7 +289,7 @@ public class GameFacebook:MonoBehaviour {
 		Prime31.Utils.logObject(result );
 		
 		fProcessing = false;
-		if(error == null || error == string.Empty || error == string.Empty)
+		if(error == null || error == string.Empty)
 		{
 			fProcessResult = true;
 		}
@@ -319,7 +319,7 @@ public class GameFacebook:MonoBehaviour {
 	/// </summary>
 	static void OnGetScoreComplete(string error, object result)
 	{
-		if(error == null || error == string.Empty || error == string.Empty)
+		if(error == null || error == string.Empty)
 		{
 		var dict = result as IDictionary;
 		var data = dict["data"] as IList;
@@ -383,7 +383,7 @@ public class GameFacebook:MonoBehaviour {
 		fProcessing = false;
 		nextAction = NEXT_ACTION_NONE;
 		
-		if(error == null || error == string.Empty || error == string.Empty)
+		if(error == null || error == string.Empty)
 		{
 			fProcessResult = true;
 			var dict = result as IDictionary;
@@ -478,7 +478,7 @@ public class GameFacebook:MonoBehaviour {
     public static void OnCompletePostScreen(string error, object result)
     {
         fProcessing = false;
-		if(error == null || error == string.Empty || error == string.Empty)
+		if(error == null || error == string.Empty)
 		{
 			fProcessResult = true;
 		}
