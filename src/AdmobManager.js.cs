@@ -88,7 +88,7 @@ public class MyAdMobManager : MonoBehaviour {
 
 	}
 	
-	public static void ADFailed(string empty)
+	public static void ADFailed(string error)
 	{
 
 	}
