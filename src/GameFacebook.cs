@@ -76,9 +76,7 @@ public class GameFacebook:MonoBehaviour {
     public static bool loggedIn {
 		get
 		{
-			bool result = false;
-			result = FacebookAndroid.isSessionValid();
-			return result;
+			return FacebookAndroid.isSessionValid();
 		}
 	}
 	static void OnDisable()
@@ -280,13 +278,10 @@ public class GameFacebook:MonoBehaviour {
 		}
 		
 		string url = "me/scores";
-		Dictionary<string, object> result;
-		
 		Dictionary<string, object> dics = new Dictionary<string, object>();
 		dics.Add("score", score.ToString());
-		result = dics;
 		
-		Facebook.instance.graphRequest(url, HTTPVerb.POST, result, OnPostScoreComplete);
+		Facebook.instance.graphRequest(url, HTTPVerb.POST, dics, OnPostScoreComplete);
 	}
 
 	static void OnPostScoreComplete(string error, object result)
@@ -294,7 +289,7 @@ public class GameFacebook:MonoBehaviour {
 		Prime31.Utils.logObject(result );
 		
 		fProcessing = false;
-		if(error == null || error == string.Empty || error == string.Empty)
+		if(error == null || error == string.Empty)
 		{
 			fProcessResult = true;
 		}
@@ -324,7 +319,7 @@ public class GameFacebook:MonoBehaviour {
 	/// </summary>
 	static void OnGetScoreComplete(string error, object result)
 	{
-		if(error == null || error == string.Empty || error == string.Empty)
+		if(error == null || error == string.Empty)
 		{
 		var dict = result as IDictionary;
 		var data = dict["data"] as IList;
@@ -335,20 +330,15 @@ public class GameFacebook:MonoBehaviour {
 			FacebookScore = 0;
 			return;
 		}
-		var list = data[0] as IDictionary;
+		var entry = data[0] as IDictionary;
 		
-		var user= list["user"] as IDictionary;
+		var user= entry["user"] as IDictionary;
 			
-		object objscore = list["score"];
-		uint score = Convert.ToUInt32(objscore);
+		uint score = Convert.ToUInt32(entry["score"]);
 			
-		object myobj = user["id"];
-		string myname = Convert.ToString(myobj);
-		currentId = myname;
+		currentId = Convert.ToString(user["id"]);
 			
-		object nameobj = user["name"];
-		string name = Convert.ToString(nameobj);
-		currentName = name;
+		currentName = Convert.ToString(user["name"]);
 			
 		FacebookScore = score;
 		}
@@ -393,7 +383,7 @@ public class GameFacebook:MonoBehaviour {
 		fProcessing = false;
 		nextAction = NEXT_ACTION_NONE;
 		
-		if(error == null || error == string.Empty || error == string.Empty)
+		if(error == null || error == string.Empty)
 		{
 			fProcessResult = true;
 			var dict = result as IDictionary;
@@ -415,11 +405,11 @@ public class GameFacebook:MonoBehaviour {
 			
 				uint newscore = Convert.ToUInt32(newdict["score"]);
 			
-				string newmyname = Convert.ToString(newuser["id"]);
+				string newid = Convert.ToString(newuser["id"]);
 			
 				string newname = Convert.ToString(newuser["name"]);
 			   	
-				string urlAvatar = "http://graph.facebook.com/" + newmyname + "/picture";
+				string urlAvatar = "http://graph.facebook.com/" + newid + "/picture";
 				userListNames.Add(newname);
 				userListScores.Add(newscore);
 				userAvatarStrs.Add(urlAvatar);
@@ -488,7 +478,7 @@ public class GameFacebook:MonoBehaviour {
     public static void OnCompletePostScreen(string error, object result)
     {
         fProcessing = false;
-		if(error == null || error == string.Empty || error == string.Empty)
+		if(error == null || error == string.Empty)
 		{
 			fProcessResult = true;
 		}
