@@ -166,7 +166,7 @@ public class csBLVehicleManager : MonoBehaviour
 			CarInfoList.Add(car);
 		}
 		
-		float[]	ShufPos2 = new float[VehicleCount];
+		float[]	ShufPosBus = new float[VehicleCount];
 		ZPos.Clear();
 		for(int i=-VehicleCount;i<0;i++){
 			float fTmp = i*100;
@@ -178,21 +178,21 @@ public class csBLVehicleManager : MonoBehaviour
 		}
 		for(int i=0;i<VehicleCount;i++){
 			int temp = Random.Range(0,ZPos.Count);
-			ShufPos2[i] = (float)ZPos[temp];
+			ShufPosBus[i] = (float)ZPos[temp];
 			ZPos.RemoveAt(temp);
 		}
 		
 		for(int i=0;i<VehicleCount;i++){
 			for(int j=0;j<VehicleCount;j++){
-				if(ShufPos2[i] > ShufPos2[j]){
-					float tmp = ShufPos2[i];
-					ShufPos2[i] = ShufPos2[j];
-					ShufPos2[j] = tmp;
+				if(ShufPosBus[i] > ShufPosBus[j]){
+					float tmp = ShufPosBus[i];
+					ShufPosBus[i] = ShufPosBus[j];
+					ShufPosBus[j] = tmp;
 				}
 			}
 		}
 		for(int i=0;i<VehicleCount;i++){
-			csBLVehicleInfo	bus = new csBLVehicleInfo(GetSecondSpeed(curBusSpeed_h), ShufPos2[i]);
+			csBLVehicleInfo	bus = new csBLVehicleInfo(GetSecondSpeed(curBusSpeed_h), ShufPosBus[i]);
 			BusInfoList.Add(bus);
 		}
 		
@@ -206,7 +206,7 @@ public class csBLVehicleManager : MonoBehaviour
 		for(int i=0;i<VehicleCount;i++){
 			int	rnum = Random.Range(0,BackCars.Count);
 			GameObject BB = (GameObject)BackCars[rnum];
-			BB.transform.position = new Vector3(3,0,ShufPos2[i]);
+			BB.transform.position = new Vector3(3,0,ShufPosBus[i]);
 			BB.SetActive(false);
 			BusGOList.Add(BB);
 			BackCars.RemoveAt(rnum);
@@ -226,7 +226,7 @@ public class csBLVehicleManager : MonoBehaviour
 				fNearCarDist = tmpDist;
 				prevNearCarNum = i;
 			}
-			tmpDist = Mathf.Abs(ShufPos2[i]-zNow);
+			tmpDist = Mathf.Abs(ShufPosBus[i]-zNow);
 			if(tmpDist < fNearBusDist){
 				fNearBusDist = tmpDist;
 				prevNearBusNum = i;
