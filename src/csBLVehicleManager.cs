@@ -263,19 +263,19 @@ public class csBLVehicleManager : MonoBehaviour
 		CarInfoList.Clear();
 		BusInfoList.Clear();
 		ArrayList ZPos = new ArrayList();
-		ArrayList ZPos2 = new ArrayList();
+		ArrayList ZPosBus = new ArrayList();
 		
 		float	zNow = myTransform.position.z;
 		
 		for(int i=-VehicleCount;i<0;i++){
 			float fTmp = zNow+50.0f+i*100;
 			ZPos.Add(fTmp);
-			ZPos2.Add(fTmp);
+			ZPosBus.Add(fTmp);
 		}
 		for(int i=1;i<VehicleCount;i++){
 			float fTmp = zNow+50.0f+i*100;
 			ZPos.Add(fTmp);
-			ZPos2.Add(fTmp);
+			ZPosBus.Add(fTmp);
 		}
 		for(int i=0;i<VehicleCount;i++){
 			// Every fourth vehicle takes the same slot in both lanes, so a car and bus sit side by
@@ -284,16 +284,16 @@ public class csBLVehicleManager : MonoBehaviour
 				int temp = Random.Range(0,ZPos.Count);
 				ShufPosCar[i] = (float)ZPos[temp];
 				ZPos.RemoveAt(temp);
-				ShufPosBus[i] = (float)ZPos2[temp];
-				ZPos2.RemoveAt(temp);
+				ShufPosBus[i] = (float)ZPosBus[temp];
+				ZPosBus.RemoveAt(temp);
 			}
 			else{
 				int temp = Random.Range(0,ZPos.Count);
 				ShufPosCar[i] = (float)ZPos[temp];
 				ZPos.RemoveAt(temp);
-				temp = Random.Range(0,ZPos2.Count);
-				ShufPosBus[i] = (float)ZPos2[temp];
-				ZPos2.RemoveAt(temp);
+				temp = Random.Range(0,ZPosBus.Count);
+				ShufPosBus[i] = (float)ZPosBus[temp];
+				ZPosBus.RemoveAt(temp);
 			}
 		}
 		
