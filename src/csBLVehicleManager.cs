@@ -529,9 +529,9 @@ public class csBLVehicleManager : MonoBehaviour
 		}
 			
 		for(int i=this.prevNearBusNum-2;i<=this.prevNearBusNum+2;i++){
-			int	ckey =(i+VehicleCount)%VehicleCount;
-			GameObject	tmp = (GameObject)BusGOList[ckey];
-			if(IsExistInArray(arrTmp, ckey))
+			int	bkey =(i+VehicleCount)%VehicleCount;
+			GameObject	tmp = (GameObject)BusGOList[bkey];
+			if(IsExistInArray(arrTmp, bkey))
 				continue;
 				
 			if(tmp.activeSelf)
