@@ -165,8 +165,7 @@ public class csBLScore : MonoBehaviour {
 			collingtime = constMaxCollingTime;
 			lastCollName = "BackCar";
 			gValue.SndCrashGO.audio.Play();
-			float tmp = curSpeed_s*gValue.constCollW;
-			gValue.DownHealth(tmp);			
+			gValue.DownHealth(curSpeed_s*gValue.constCollW);			
 			gBlood.HealthDown();
 			gValue.ResetUserData();
 		}
@@ -178,8 +177,7 @@ public class csBLScore : MonoBehaviour {
 			collingtime = constMaxCollingTime;
 			lastCollName = "BackBus";
 			gValue.SndCrashGO.audio.Play();
-			float tmp = curSpeed_s*gValue.constCollW;
-			gValue.DownHealth(tmp);			
+			gValue.DownHealth(curSpeed_s*gValue.constCollW);			
 			gBlood.HealthDown();
 			gValue.ResetUserData();
 		}
