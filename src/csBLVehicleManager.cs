@@ -166,7 +166,7 @@ public class csBLVehicleManager : MonoBehaviour
 			CarInfoList.Add(car);
 		}
 		
-		float[]	ShufPos2 = new float[VehicleCount];
+		float[]	ShufPosBus = new float[VehicleCount];
 		ZPos.Clear();
 		for(int i=-VehicleCount;i<0;i++){
 			float fTmp = i*100;
@@ -178,21 +178,21 @@ public class csBLVehicleManager : MonoBehaviour
 		}
 		for(int i=0;i<VehicleCount;i++){
 			int temp = Random.Range(0,ZPos.Count);
-			ShufPos2[i] = (float)ZPos[temp];
+			ShufPosBus[i] = (float)ZPos[temp];
 			ZPos.RemoveAt(temp);
 		}
 		
 		for(int i=0;i<VehicleCount;i++){
 			for(int j=0;j<VehicleCount;j++){
-				if(ShufPos2[i] > ShufPos2[j]){
-					float tmp = ShufPos2[i];
-					ShufPos2[i] = ShufPos2[j];
-					ShufPos2[j] = tmp;
+				if(ShufPosBus[i] > ShufPosBus[j]){
+					float tmp = ShufPosBus[i];
+					ShufPosBus[i] = ShufPosBus[j];
+					ShufPosBus[j] = tmp;
 				}
 			}
 		}
 		for(int i=0;i<VehicleCount;i++){
-			csBLVehicleInfo	bus = new csBLVehicleInfo(GetSecondSpeed(curBusSpeed_h), ShufPos2[i]);
+			csBLVehicleInfo	bus = new csBLVehicleInfo(GetSecondSpeed(curBusSpeed_h), ShufPosBus[i]);
 			BusInfoList.Add(bus);
 		}
 		
@@ -206,7 +206,7 @@ public class csBLVehicleManager : MonoBehaviour
 		for(int i=0;i<VehicleCount;i++){
 			int	rnum = Random.Range(0,BackCars.Count);
 			GameObject BB = (GameObject)BackCars[rnum];
-			BB.transform.position = new Vector3(3,0,ShufPos2[i]);
+			BB.transform.position = new Vector3(3,0,ShufPosBus[i]);
 			BB.SetActive(false);
 			BusGOList.Add(BB);
 			BackCars.RemoveAt(rnum);
@@ -226,7 +226,7 @@ public class csBLVehicleManager : MonoBehaviour
 				fNearCarDist = tmpDist;
 				prevNearCarNum = i;
 			}
-			tmpDist = Mathf.Abs(ShufPos2[i]-zNow);
+			tmpDist = Mathf.Abs(ShufPosBus[i]-zNow);
 			if(tmpDist < fNearBusDist){
 				fNearBusDist = tmpDist;
 				prevNearBusNum = i;
@@ -263,19 +263,19 @@ public class csBLVehicleManager : MonoBehaviour
 		CarInfoList.Clear();
 		BusInfoList.Clear();
 		ArrayList ZPos = new ArrayList();
-		ArrayList ZPos2 = new ArrayList();
+		ArrayList ZPosBus = new ArrayList();
 		
 		float	zNow = myTransform.position.z;
 		
 		for(int i=-VehicleCount;i<0;i++){
 			float fTmp = zNow+50.0f+i*100;
 			ZPos.Add(fTmp);
-			ZPos2.Add(fTmp);
+			ZPosBus.Add(fTmp);
 		}
 		for(int i=1;i<VehicleCount;i++){
 			float fTmp = zNow+50.0f+i*100;
 			ZPos.Add(fTmp);
-			ZPos2.Add(fTmp);
+			ZPosBus.Add(fTmp);
 		}
 		for(int i=0;i<VehicleCount;i++){
 			// Every fourth vehicle takes the same slot in both lanes, so a car and bus sit side by
@@ -284,16 +284,16 @@ public class csBLVehicleManager : MonoBehaviour
 				int temp = Random.Range(0,ZPos.Count);
 				ShufPosCar[i] = (float)ZPos[temp];
 				ZPos.RemoveAt(temp);
-				ShufPosBus[i] = (float)ZPos2[temp];
-				ZPos2.RemoveAt(temp);
+				ShufPosBus[i] = (float)ZPosBus[temp];
+				ZPosBus.RemoveAt(temp);
 			}
 			else{
 				int temp = Random.Range(0,ZPos.Count);
 				ShufPosCar[i] = (float)ZPos[temp];
 				ZPos.RemoveAt(temp);
-				temp = Random.Range(0,ZPos2.Count);
-				ShufPosBus[i] = (float)ZPos2[temp];
-				ZPos2.RemoveAt(temp);
+				temp = Random.Range(0,ZPosBus.Count);
+				ShufPosBus[i] = (float)ZPosBus[temp];
+				ZPosBus.RemoveAt(temp);
 			}
 		}
 		
@@ -529,9 +529,9 @@ public class csBLVehicleManager : MonoBehaviour
 		}
 			
 		for(int i=this.prevNearBusNum-2;i<=this.prevNearBusNum+2;i++){
-			int	ckey =(i+VehicleCount)%VehicleCount;
-			GameObject	tmp = (GameObject)BusGOList[ckey];
-			if(IsExistInArray(arrTmp, ckey))
+			int	bkey =(i+VehicleCount)%VehicleCount;
+			GameObject	tmp = (GameObject)BusGOList[bkey];
+			if(IsExistInArray(arrTmp, bkey))
 				continue;
 				
 			if(tmp.activeSelf)
