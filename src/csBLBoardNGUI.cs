@@ -156,11 +156,8 @@ public class csBLBoardNGUI : MonoBehaviour {
         }
         SetBlackMark();
         SetLicence();
-        string resultStr;
         // Score and score speed show two decimals, e.g. 12.5 shows as "12.50".
-        string tmpString = string.Format("{0:F2}", gValue.ResultScore);
-        lblResultScore.text = tmpString;
-        resultStr = tmpString;
+        lblResultScore.text = string.Format("{0:F2}", gValue.ResultScore);
         lblScoreSpeed.text = string.Format("{0:F2}", gValue.ScoreSpeed);
         lblRemainScore.text = gValue.UserData.RemainScore.ToString();
     }
