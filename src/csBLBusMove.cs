@@ -194,7 +194,7 @@ public class csBLBusMove : MonoBehaviour
         // An airborne wheel counts as compression 1.0.
         float FLAmtCompress = 1.0f;
         float FRAmtCompress = 1.0f;
-        float driverFrontOffsetCenter = FL_Wheel.suspensionSpring.spring;
+        float antiRollSpring = FL_Wheel.suspensionSpring.spring;
         if (gValue.groundedFL)
         {
             // Compression ratio: with the hit 0.8 below the collider, radius 0.5 and suspension
@@ -207,7 +207,7 @@ public class csBLBusMove : MonoBehaviour
         }
         // The compression difference is scaled by the front spring strength; the same front value
         // also scales the rear axle below.
-        float forceF = (FLAmtCompress - FRAmtCompress) * driverFrontOffsetCenter;
+        float forceF = (FLAmtCompress - FRAmtCompress) * antiRollSpring;
 
         // Equal and opposite forces on the two sides push against body roll; each is applied only
         // to a grounded wheel.
@@ -225,7 +225,7 @@ public class csBLBusMove : MonoBehaviour
         {
             BRAmtCompress = (-BR_Pos.InverseTransformPoint(BR_hit.point).y - BR_Wheel.radius) / BR_Wheel.suspensionDistance;
         }
-        float forceB = (BLAmtCompress - BRAmtCompress) * driverFrontOffsetCenter;
+        float forceB = (BLAmtCompress - BRAmtCompress) * antiRollSpring;
 
         if (gValue.groundedBL)
             rigidbody.AddForceAtPosition(BL_Pos.up * -forceB, BL_Pos.position);
