@@ -114,7 +114,6 @@ public class csBLCamera : MonoBehaviour
         // its inspector value.
         for (int i = 0; i < Camera.allCameras.Length; i++)
         {
-            string sTag = Camera.allCameras[i].gameObject.tag;
             if (Camera.allCameras[i].gameObject.tag == "tagNGUICam")
             {
                 NGUIcam = Camera.allCameras[i];
@@ -124,9 +123,6 @@ public class csBLCamera : MonoBehaviour
 
         // Viewport rects below are 0..1 fractions of the screen; the Rects built from Screen sizes
         // are in pixels.
-        float sX = Screen.width;
-        float sY = Screen.height;
-
         // Right-hand layout: the main view fills the left 90%, leaving a 10% strip on the right.
         camRectMain_R = new Rect(0f, 0f, 0.9f, 1f);
         camRectBackL_R = new Rect(0f, 0.6f, 0.2f, 0.4f);
