@@ -238,29 +238,29 @@ public class csBLHandleController : MonoBehaviour {
 	/// wrapped to 0–360.
 	/// </summary>
 	float GetHandleStepAngle(Vector2 CenterPos, Vector2 StartPos, Vector2 PrevPos, Vector2 CurPos){
-		float prevAngle;
+		float startAngle;
 		float curAngle;
-		float tempAngle;
+		float prevAngle;
 		
-		prevAngle = GetAngle(CenterPos, StartPos);
-		tempAngle = GetAngle(CenterPos, PrevPos);
+		startAngle = GetAngle(CenterPos, StartPos);
+		prevAngle = GetAngle(CenterPos, PrevPos);
 		curAngle = GetAngle(CenterPos, CurPos);
 		
-		tempAngle -= prevAngle;
-		if(tempAngle < 0) tempAngle = 360+tempAngle;
+		prevAngle -= startAngle;
+		if(prevAngle < 0) prevAngle = 360+prevAngle;
 		
-		curAngle -= prevAngle;
+		curAngle -= startAngle;
 		if(curAngle < 0) curAngle = 360+curAngle;
 		
-		return curAngle - tempAngle;
+		return curAngle - prevAngle;
 	}
 	
 	Vector2 GetCurOffsetPos(Vector2 CenterPos, Vector2 StartPos, float PrevAngle){
-		float currAngle;
+		float startAngle;
 		
-		currAngle = GetAngle(CenterPos, StartPos);
+		startAngle = GetAngle(CenterPos, StartPos);
 		
-		float resultAngle = currAngle + PrevAngle;
+		float resultAngle = startAngle + PrevAngle;
 		if(resultAngle >= 360){
 			resultAngle -= 360;
 		}else if(resultAngle < 0){
