@@ -119,7 +119,7 @@ public class csBLMotorController : MonoBehaviour
 	
 	float Interpolate(float xVar,float xMin, float xMax, float yMin, float yMax)
 	{
-		return (xVar -xMin) / (float) (xMax - xMin) * (yMax-yMin) + yMin;
+		return (xVar -xMin) / (xMax - xMin) * (yMax-yMin) + yMin;
 	}
 
 }
