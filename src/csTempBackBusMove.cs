@@ -38,29 +38,29 @@ public class csTempBackBusMove : MonoBehaviour
         this.vehicleCount = this.gValue.VehicleCount;
         // The count read from csGlobal is replaced by a fixed 10.
         this.vehicleCount = 10;
-        GameObject[] array = GameObject.FindGameObjectsWithTag("MainBus");
-        if (array.Length > 0)
+        GameObject[] MainBusGOs = GameObject.FindGameObjectsWithTag("MainBus");
+        if (MainBusGOs.Length > 0)
         {
-            this.MainBusGO = array[0];
+            this.MainBusGO = MainBusGOs[0];
         }
-        UnityEngine.Object[] array2 = Resources.LoadAll("BackCars");
-        int num = array2.Length;
-        UnityEngine.Object[] array3 = Resources.LoadAll("BackBuses");
-        int num2 = array3.Length;
+        UnityEngine.Object[] backCarObjs = Resources.LoadAll("BackCars");
+        int carCount = backCarObjs.Length;
+        UnityEngine.Object[] backBusObjs = Resources.LoadAll("BackBuses");
+        int busCount = backBusObjs.Length;
         for (int i = 0; i < this.vehicleCount; i++)
         {
-            int num3 = UnityEngine.Random.Range(0, num);
+            int randN1 = UnityEngine.Random.Range(0, carCount);
             // Prefab names are one-based: Car1 up to CarN, where N is the number of loaded
             // BackCars assets.
-            int num4 = (num3 + DateTime.Now.Second) % num + 1;
-            this.CarTypeNumList.Add(num4);
-            GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("BackCars/Car" + num4.ToString()), new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
-            this.CarObjList.Add(gameObject);
-            int num5 = UnityEngine.Random.Range(0, num2);
-            num4 = (num5 + DateTime.Now.Second) % num2 + 1;
-            this.BusTypeNumList.Add(num4);
-            GameObject gameObject2 = UnityEngine.Object.Instantiate(Resources.Load("BackBuses/Bus" + num4.ToString()), new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
-            this.BusObjList.Add(gameObject2);
+            int typeNum = (randN1 + DateTime.Now.Second) % carCount + 1;
+            this.CarTypeNumList.Add(typeNum);
+            GameObject carGO = UnityEngine.Object.Instantiate(Resources.Load("BackCars/Car" + typeNum.ToString()), new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
+            this.CarObjList.Add(carGO);
+            int randN2 = UnityEngine.Random.Range(0, busCount);
+            typeNum = (randN2 + DateTime.Now.Second) % busCount + 1;
+            this.BusTypeNumList.Add(typeNum);
+            GameObject busGO = UnityEngine.Object.Instantiate(Resources.Load("BackBuses/Bus" + typeNum.ToString()), new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
+            this.BusObjList.Add(busGO);
         }
         GameObject[] carPosGOs = GameObject.FindGameObjectsWithTag("CarPos");
         // Sorts waypoints by their localScale.z, which holds the waypoint index; an index with no
@@ -90,31 +90,31 @@ public class csTempBackBusMove : MonoBehaviour
                 }
             }
         }
-        foreach (GameObject gameObject5 in this.CarPosList)
+        foreach (GameObject waypoint in this.CarPosList)
         {
             // Waypoints with euler x equal to 1 mark allowed spawn spots.
-            if (gameObject5.transform.localEulerAngles.x == 1f)
+            if (waypoint.transform.localEulerAngles.x == 1f)
             {
-                this.EnableCarSpwanPosNumList.Add((int)gameObject5.transform.localScale.z);
+                this.EnableCarSpwanPosNumList.Add((int)waypoint.transform.localScale.z);
             }
         }
-        foreach (GameObject gameObject6 in this.BusPosList)
+        foreach (GameObject waypoint in this.BusPosList)
         {
-            if (gameObject6.transform.localEulerAngles.x == 1f)
+            if (waypoint.transform.localEulerAngles.x == 1f)
             {
-                this.EnableBusSpwanPosNumList.Add((int)gameObject6.transform.localScale.z);
+                this.EnableBusSpwanPosNumList.Add((int)waypoint.transform.localScale.z);
             }
         }
         // Each pick is removed from the spawn list, so vehicles never share a spot; there must be
         // at least vehicleCount spawn waypoints of each kind or the modulo and indexing fail.
         for (int k = 0; k < this.vehicleCount; k++)
         {
-            int num6 = (UnityEngine.Random.Range(0, this.EnableCarSpwanPosNumList.Count) + DateTime.Now.Second) % this.EnableCarSpwanPosNumList.Count;
-            this.CarPosNumList.Add(this.EnableCarSpwanPosNumList[num6]);
-            this.EnableCarSpwanPosNumList.RemoveAt(num6);
-            num6 = (UnityEngine.Random.Range(0, this.EnableBusSpwanPosNumList.Count) + DateTime.Now.Second) % this.EnableBusSpwanPosNumList.Count;
-            this.BusPosNumList.Add(this.EnableBusSpwanPosNumList[num6]);
-            this.EnableBusSpwanPosNumList.RemoveAt(num6);
+            int spawnIndex = (UnityEngine.Random.Range(0, this.EnableCarSpwanPosNumList.Count) + DateTime.Now.Second) % this.EnableCarSpwanPosNumList.Count;
+            this.CarPosNumList.Add(this.EnableCarSpwanPosNumList[spawnIndex]);
+            this.EnableCarSpwanPosNumList.RemoveAt(spawnIndex);
+            spawnIndex = (UnityEngine.Random.Range(0, this.EnableBusSpwanPosNumList.Count) + DateTime.Now.Second) % this.EnableBusSpwanPosNumList.Count;
+            this.BusPosNumList.Add(this.EnableBusSpwanPosNumList[spawnIndex]);
+            this.EnableBusSpwanPosNumList.RemoveAt(spawnIndex);
         }
         for (int k = 0; k < this.vehicleCount; k++)
         {
