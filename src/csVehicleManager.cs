@@ -806,12 +806,12 @@ public class csVehicleManager : MonoBehaviour {
 		// 전방차량의 목표지점을 체크하는 탐색 오브젝트와 각 차량들을 충돌체크하여 
 		// 차간 거리를 유지하면서 도로의 시작과 끝을 이어주는 Rective 충돌박스를 만들어 활주하도록 한다.
 		
-		Transform transform1;
-		Transform transform2;
-		Transform transform3;
-		Transform transform4;
-		Transform transform5;
-		Transform transform6;
+		Transform aheadFL;
+		Transform aheadFR;
+		Transform aheadBL;
+		Transform aheadBR;
+		Transform aheadCF;
+		Transform aheadCB;
 		
 		// 본인 주차량의 corner 충돌 시뮬레이션 오브젝트
 		Transform tempFL = MainBusGO.transform.FindChild("FLPos");
@@ -956,19 +956,19 @@ public class csVehicleManager : MonoBehaviour {
 			// 뒤쪽의 차량을 체크하는 것이 아니라 본 차량의 앞부분을 검색하여 다음차량의
 			// 모서리 중 어느 하나라도에 닿아 앞이 막혔다는 것을 알려주는 충돌체크
 			if(InForwardNear(tempBusObj.transform, tempNextBusObj.transform)){
-				transform1 = tempNextBusObj.transform.FindChild("FLPos");
-				transform2 = tempNextBusObj.transform.FindChild("FRPos");
-				transform3 = tempNextBusObj.transform.FindChild("BLPos");
-				transform4 = tempNextBusObj.transform.FindChild("BRPos");
-				transform5 = tempNextBusObj.transform.FindChild("CFPos");
-				transform6 = tempNextBusObj.transform.FindChild("CBPos");
+				aheadFL = tempNextBusObj.transform.FindChild("FLPos");
+				aheadFR = tempNextBusObj.transform.FindChild("FRPos");
+				aheadBL = tempNextBusObj.transform.FindChild("BLPos");
+				aheadBR = tempNextBusObj.transform.FindChild("BRPos");
+				aheadCF = tempNextBusObj.transform.FindChild("CFPos");
+				aheadCB = tempNextBusObj.transform.FindChild("CBPos");
 				
-				targetpos1.position = transform1.position;
-				targetpos2.position = transform2.position;
-				targetpos3.position = transform3.position;
-				targetpos4.position = transform4.position;
-				targetpos5.position = transform5.position;
-				targetpos6.position = transform6.position;
+				targetpos1.position = aheadFL.position;
+				targetpos2.position = aheadFR.position;
+				targetpos3.position = aheadBL.position;
+				targetpos4.position = aheadBR.position;
+				targetpos5.position = aheadCF.position;
+				targetpos6.position = aheadCB.position;
 				realtargetpos.position = tempNextBusObj.transform.position;
 				
 				// After the positions are written, the probe is moved back to the origin with no
@@ -1000,19 +1000,19 @@ public class csVehicleManager : MonoBehaviour {
 			
 			// 충돌판단의 오브젝트를 메인버스쪽 체크로 만든다.
 			if(InForwardNear(tempBusObj.transform, MainBusGO.transform)){
-				transform1 = tempFL;
-				transform2 = tempFR;
-				transform3 = tempBL;
-				transform4 = tempBR;
-				transform5 = tempCF;
-				transform6 = tempCB;
+				aheadFL = tempFL;
+				aheadFR = tempFR;
+				aheadBL = tempBL;
+				aheadBR = tempBR;
+				aheadCF = tempCF;
+				aheadCB = tempCB;
 				
-				targetpos1.position = transform1.position;
-				targetpos2.position = transform2.position;
-				targetpos3.position = transform3.position;
-				targetpos4.position = transform4.position;
-				targetpos5.position = transform5.position;
-				targetpos6.position = transform6.position;
+				targetpos1.position = aheadFL.position;
+				targetpos2.position = aheadFR.position;
+				targetpos3.position = aheadBL.position;
+				targetpos4.position = aheadBR.position;
+				targetpos5.position = aheadCF.position;
+				targetpos6.position = aheadCB.position;
 				realtargetpos.position = MainBusGO.transform.position;
 				
 				tempFRect.eulerAngles = new Vector3(0f, 0f, 0f);
@@ -1109,12 +1109,12 @@ public class csVehicleManager : MonoBehaviour {
 		// 전방차량의 목표지점을 체크하는 탐색 오브젝트와 각 차량들을 충돌체크하여 
 		// 차간 거리를 유지하면서 도로의 시작과 끝을 이어주는 Rective 충돌박스를 만들어 활주하도록 한다.
 		
-		Transform transform1;
-		Transform transform2;
-		Transform transform3;
-		Transform transform4;
-		Transform transform5;
-		Transform transform6;
+		Transform aheadFL;
+		Transform aheadFR;
+		Transform aheadBL;
+		Transform aheadBR;
+		Transform aheadCF;
+		Transform aheadCB;
 		
 		// 본인 주차량의 corner 충돌 시뮬레이션 오브젝트
 		Transform tempFL = MainBusGO.transform.FindChild("FLPos");
@@ -1253,19 +1253,19 @@ public class csVehicleManager : MonoBehaviour {
 			// 뒤쪽의 차량을 체크하는 것이 아니라 본 차량의 앞부분을 검색하여 다음차량의
 			// 모서리 중 어느 하나라도에 닿아 앞이 막혔다는 것을 알려주는 충돌체크
 			if(InForwardNear(tempCarObj.transform, tempNextCarObj.transform)){
-				transform1 = tempNextCarObj.transform.FindChild("FLPos");
-				transform2 = tempNextCarObj.transform.FindChild("FRPos");
-				transform3 = tempNextCarObj.transform.FindChild("BLPos");
-				transform4 = tempNextCarObj.transform.FindChild("BRPos");
-				transform5 = tempNextCarObj.transform.FindChild("CFPos");
-				transform6 = tempNextCarObj.transform.FindChild("CBPos");
+				aheadFL = tempNextCarObj.transform.FindChild("FLPos");
+				aheadFR = tempNextCarObj.transform.FindChild("FRPos");
+				aheadBL = tempNextCarObj.transform.FindChild("BLPos");
+				aheadBR = tempNextCarObj.transform.FindChild("BRPos");
+				aheadCF = tempNextCarObj.transform.FindChild("CFPos");
+				aheadCB = tempNextCarObj.transform.FindChild("CBPos");
 				
-				targetpos1.position = transform1.position;
-				targetpos2.position = transform2.position;
-				targetpos3.position = transform3.position;
-				targetpos4.position = transform4.position;
-				targetpos5.position = transform5.position;
-				targetpos6.position = transform6.position;
+				targetpos1.position = aheadFL.position;
+				targetpos2.position = aheadFR.position;
+				targetpos3.position = aheadBL.position;
+				targetpos4.position = aheadBR.position;
+				targetpos5.position = aheadCF.position;
+				targetpos6.position = aheadCB.position;
 				realtargetpos.position = tempNextCarObj.transform.position;
 				
 				tempFRect.eulerAngles = new Vector3(0f, 0f, 0f);
@@ -1293,19 +1293,19 @@ public class csVehicleManager : MonoBehaviour {
 			
 			// 충돌판단의 오브젝트를 메인버스쪽 체크로 만든다.
 			if(InForwardNear(tempCarObj.transform, MainBusGO.transform)){
-				transform1 = tempFL;
-				transform2 = tempFR;
-				transform3 = tempBL;
-				transform4 = tempBR;
-				transform5 = tempCF;
-				transform6 = tempCB;
+				aheadFL = tempFL;
+				aheadFR = tempFR;
+				aheadBL = tempBL;
+				aheadBR = tempBR;
+				aheadCF = tempCF;
+				aheadCB = tempCB;
 				
-				targetpos1.position = transform1.position;
-				targetpos2.position = transform2.position;
-				targetpos3.position = transform3.position;
-				targetpos4.position = transform4.position;
-				targetpos5.position = transform5.position;
-				targetpos6.position = transform6.position;
+				targetpos1.position = aheadFL.position;
+				targetpos2.position = aheadFR.position;
+				targetpos3.position = aheadBL.position;
+				targetpos4.position = aheadBR.position;
+				targetpos5.position = aheadCF.position;
+				targetpos6.position = aheadCB.position;
 				realtargetpos.position = MainBusGO.transform.position;
 				
 				tempFRect.eulerAngles = new Vector3(0f, 0f, 0f);
