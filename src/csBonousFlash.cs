@@ -20,7 +20,7 @@ public class csBonousFlash : MonoBehaviour {
 		fStopFlash = false;
 		fParticleStart = false;
 		spriteUI = GetComponent<UISprite>();
-		( myTransform.GetComponent<ParticleSystem> () as ParticleSystem ).Stop ();
+		myTransform.GetComponent<ParticleSystem> ().Stop ();
 	}
 	
 	void Update () {
@@ -31,7 +31,7 @@ public class csBonousFlash : MonoBehaviour {
 			// frame.
 			if ( fParticleStart == true ) {
 				fParticleStart = false;
-				( myTransform.GetComponent<ParticleSystem> () as ParticleSystem ).Play ();
+				myTransform.GetComponent<ParticleSystem> ().Play ();
 			}
 			
 			aColor.a = 1.0f;
