@@ -127,9 +127,8 @@ public class csScore : MonoBehaviour {
 			}
 			
 			bool fGrounded = gValue.groundedFL || gValue.groundedFR || gValue.groundedBL || gValue.groundedBR;
-			// While no wheel touches the ground, that is while the bus is
-			// airborne, a roll beyond 45 degrees either way (the angle reads 0 to 360) ends in
-			// zero health.
+			// While no wheel touches the ground, that is while the bus is airborne, a roll beyond
+			// 45 degrees either way (the angle reads 0 to 360) ends in zero health.
 			if( !fGrounded ) {
 				if( transform.eulerAngles.z > 45.0f && transform.eulerAngles.z < 315.0f ) {
 					gValue.UserData.Health=0;
